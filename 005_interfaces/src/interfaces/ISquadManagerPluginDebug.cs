@@ -1,0 +1,7 @@
+namespace SquadManagerPluginInterfaces
+{
+    public interface ISquadManagerPluginDebug
+    {
+        void ReceiveDebugCallbackInterface(ISquadManagerPluginDebugCallback cb); // the SquadManager also provides a ISquadManagerPluginDebugCallback object here
+    }
+}

@@ -1,0 +1,7 @@
+namespace SquadManagerPluginInterfaces
+{
+    public interface ISquadManagerPluginDebugCallback
+    {
+        void Log(string message);
+    }
+}

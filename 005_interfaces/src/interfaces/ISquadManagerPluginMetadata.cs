@@ -1,0 +1,8 @@
+namespace SquadManagerPluginInterfaces
+{
+    public interface ISquadManagerPluginMetadata
+    {
+        string Name { get; }
+        string Author { get; }
+    }
+}
