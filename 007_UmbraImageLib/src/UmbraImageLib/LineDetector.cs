@@ -112,6 +112,53 @@ namespace UmbraImageLib
             return Math.Ceiling(Math.Max(maxRange - length * factor, 1));
         }
 
+        /// <summary>
+        /// extends the line past the chosen end along its direction over the runs within range; the runs used are taken out of the list
+        /// </summary>
+        /// <returns>the number of removed runs that stood before the line's run in the list</returns>
+        private int extendLine(ref Line l, extensionDirection direction, double factor)
+        {
+            Point start = direction == extensionDirection.P1 ? l.p1 : l.p2;
+            int removedBefore = 0;
+            bool extended = true;
+            while (extended)
+            {
+                extended = false;
+                Point end = direction == extensionDirection.P1 ? l.p1 : l.p2;
+                //a single point extends upwards from P1 and downwards from P2
+                Vector dir = l.Length == 0 ? new Vector(0, direction == extensionDirection.P1 ? -1 : 1) : l.Direction;
+                if (l.Length > 0 && direction == extensionDirection.P1)
+                    dir = -dir;
+                Point expected = end + dir;
+                double range = getRange(l.Length, factor);
+                for (int k = 0; k < _runs.Count; k++)
+                {
+                    RLERun r = (RLERun)_runs[k];
+                    if (Math.Abs(r.row - end.Y) > 1)
+                        continue;
+                    Point near = new Point(r.startingCell, r.row), far = new Point(r.endingCell, r.row);
+                    if ((near - expected).Length > (far - expected).Length)
+                    {
+                        Point t = near; near = far; far = t;
+                    }
+                    Vector toNear = near - end, toFar = far - end, n = dir.normal();
+                    if ((near - expected).Length > range || toNear.X * dir.X + toNear.Y * dir.Y <= 0
+                        || Math.Abs(toFar.X * n.X + toFar.Y * n.Y) > range)
+                        continue;
+                    if (direction == extensionDirection.P1)
+                        l = new Line(far, l.p2);
+                    else
+                        l = new Line(l.p1, far);
+                    if (r.row < start.Y || (r.row == start.Y && r.endingCell < start.X))
+                        removedBefore++;
+                    _runs.RemoveAt(k);
+                    extended = true;
+                    break;
+                }
+            }
+            return removedBefore;
+        }
+
         public Bitmap toBitmap()
         {
             //black back, white lines

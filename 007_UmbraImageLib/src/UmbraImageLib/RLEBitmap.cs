@@ -842,6 +842,16 @@ namespace UmbraImageLib
                         }
                     }
                 }
+                if (m == origRuns.Length && horizontal && prevCell < curRun.endingCell)
+                {
+                    //nothing below the rest of the run (last rows of the image) - bottom border
+                    RLERun bottom = new RLERun();
+                    bottom.row = curRun.row;
+                    bottom.startingCell = prevCell + 1;
+                    bottom.endingCell = curRun.endingCell;
+                    Array.Resize(ref runs, runs.Length + 1);
+                    runs[runs.Length - 1] = bottom;
+                }
             }
             _cleanUp(ref runs, width, height);
         }
