@@ -38,12 +38,7 @@ namespace ImageViewer
                     graphics.DrawEllipse(new System.Drawing.Pen(Color.FromArgb(0x80, 0, 0, 0), 1f), 0, 0, actualSize - 1, actualSize - 1);
                     graphics.Flush();
                     graphics = null;
-                    ImageViewer.GlobalCursorHelper.ICONINFO piconinfo = new ImageViewer.GlobalCursorHelper.ICONINFO();
-                    GetIconInfo(image.GetHicon(), out piconinfo);
-                    piconinfo.xHotspot = num2;
-                    piconinfo.yHotspot = num2;
-                    piconinfo.fIcon = false;
-                    return new Cursor(CreateIconIndirect(ref piconinfo));
+                    return new Cursor(toCursorFile(image, num2));
                 }
                 catch
                 {
@@ -51,6 +46,37 @@ namespace ImageViewer
                 }
             }
             return Cursors.No;
+        }
+
+        /// <summary>
+        /// Writes the image as a two-colour .cur file (no user32 call, so it works on Mono as well), padded to a multiple of 8 pixels:
+        /// visible pixels become white or black, the hot spot is at (hotspot, hotspot).
+        /// </summary>
+        private static System.IO.MemoryStream toCursorFile(Bitmap image, int hotspot)
+        {
+            int w = (image.Width + 7) / 8 * 8, h = (image.Height + 7) / 8 * 8, stride = ((w + 31) / 32) * 4;
+            byte[] xor = new byte[stride * h], and = new byte[stride * h];
+            for (int y = 0; y < image.Height; y++)
+                for (int x = 0; x < image.Width; x++)
+                {
+                    Color c = image.GetPixel(x, y);
+                    int i = (h - 1 - y) * stride + x / 8, bit = 0x80 >> (x % 8);
+                    if (c.A == 0) and[i] |= (byte)bit;
+                    else if (c.R + c.G + c.B > 3 * 127) xor[i] |= (byte)bit;
+                }
+            System.IO.MemoryStream ms = new System.IO.MemoryStream();
+            System.IO.BinaryWriter bw = new System.IO.BinaryWriter(ms);
+            bw.Write((short)0); bw.Write((short)2); bw.Write((short)1);
+            bw.Write((byte)w); bw.Write((byte)h); bw.Write((byte)2); bw.Write((byte)0);
+            bw.Write((short)hotspot); bw.Write((short)hotspot);
+            bw.Write(40 + 8 + 2 * xor.Length); bw.Write(22);
+            bw.Write(40); bw.Write(w); bw.Write(2 * h); bw.Write((short)1); bw.Write((short)1);
+            bw.Write(0); bw.Write(2 * xor.Length); bw.Write(0); bw.Write(0); bw.Write(0); bw.Write(0);
+            bw.Write(0); bw.Write(0x00FFFFFF);
+            bw.Write(xor); bw.Write(and);
+            bw.Flush();
+            ms.Position = 0;
+            return ms;
         }
     }
 }

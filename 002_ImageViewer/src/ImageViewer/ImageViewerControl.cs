@@ -13,19 +13,6 @@ using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 namespace ImageViewer
 {
-	public delegate void ZoomChangedHandler(double value);
-	public delegate void PositionChangedHandler(int value0, int value1);
-	public delegate void ContentChangedHandler(Region value);
-	public delegate void UpdateFrequencyChangedHandler(bool value);
-	public delegate void SignalHandler();
-	public delegate void MouseStateChangedHandler(MouseState value);
-	public delegate void MarkerChangedHandler(ValueType value);
-	public delegate void PositionMarkerChangedHandler(Marker m);
-	public unsafe delegate bool PointToBeAddedToPoly(Point* point);
-	public delegate void PolygonPainted(Point[] points);
-	public delegate Point[] VisibilityRequestHandler(Point newMouse);
-	public delegate void ClickHandler(Object sender, MouseEventArgs e, Point realMapCoordinate);
-
 	public partial class ImageViewerControl : UserControl
 	{
 		event ZoomChangedHandler m_zoomChange;
@@ -702,6 +689,12 @@ namespace ImageViewer
 			set
 			{
 				this.m_beacon = value;
+				if (value != null)
+				{
+					this.m_beaconStart = DateTime.Now;
+					this.m_beaconTimer.Start();
+					this.raise_OnNewBeacon(value);
+				}
 			}
 		}
         public DateTime BeaconStart
@@ -734,6 +727,10 @@ namespace ImageViewer
         /// </summary>
         public double CalibrationData
 		{
+			get
+			{
+				return this.m_master != null ? this.m_master.CalibrationData : this.m_PixelPerMeter;
+			}
 			set
 			{
 				if (this.m_master == null)
@@ -916,7 +913,7 @@ namespace ImageViewer
 		protected void addPositionMarker(Marker.Style s)
 		{
 			//Random?
-			if (s == Marker.Style.RANDOM)
+			if (s == Marker.Style.None)
 			{
                 Random r = new Random();
                 s = (Marker.Style) r.Next(1, 9);
@@ -1130,7 +1127,7 @@ namespace ImageViewer
 			this.m_fowBrushSize = brushSize;
 			if (this.fowIsPainting())
 			{
-				Cursor cursor = Module1.ly(this.FowActualBrushSize);
+				Cursor cursor = GlobalCursorHelper.createCustomBrushCursor(this.FowActualBrushSize);
 				this.m_fowBrush = cursor;
 				this.Cursor = cursor;
 			}
@@ -1285,27 +1282,27 @@ namespace ImageViewer
 
 		private void xToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			this.addPositionMarker(Marker.Style.X);
+			this.addPositionMarker(Marker.Style.CrossHairs);
 		}
 
 		private void kreisToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			this.addPositionMarker(Marker.Style.CIRCLE);
+			this.addPositionMarker(Marker.Style.Circle);
 		}
 
 		private void rechteckToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			this.addPositionMarker(Marker.Style.RECT);
+			this.addPositionMarker(Marker.Style.Square);
 		}
 
 		private void dreieckToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			this.addPositionMarker(Marker.Style.TRIANGLE);
+			this.addPositionMarker(Marker.Style.Triangle);
 		}
 
 		private void diamantToolStripMenuItem_Click(object sender, EventArgs e)
 		{
-			this.addPositionMarker(Marker.Style.DIAMOND);
+			this.addPositionMarker(Marker.Style.Diamond);
 		}
 
 		private void alleLöschenToolStripMenuItem_Click(object sender, EventArgs e)
