@@ -10,6 +10,7 @@ using System.Windows.Forms;
 using System.Xml;
 using System.Xml.Schema;
 using ImageViewer;
+using Squad_Manager.General;
 
 namespace SquadManagerRemoteViewer
 {
@@ -37,7 +38,7 @@ namespace SquadManagerRemoteViewer
             }
             
             // store the path where the program and options are located
-            rootDir = Directory.GetCurrentDirectory() + "\\";
+            rootDir = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
             toolStripConnectionStatus.Text = "";
             
             // initialize cache and load options
@@ -270,7 +271,7 @@ namespace SquadManagerRemoteViewer
             this.layout.BorderStyle = System.Windows.Forms.BorderStyle.Fixed3D;
             this.layout.CalibrationData = 0D;
             this.layout.Center = null;
-            this.layout.Decoration = ImageViewer.DecorationLevel.None;
+            this.layout.Decoration = ImageViewer.DecorationLevel.NONE;
             this.layout.Image = null;
             this.layout.MetricSystem = true;
             this.layout.Name = "layout";
@@ -343,7 +344,7 @@ namespace SquadManagerRemoteViewer
             string settingDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
             string settingFileName = "SquadManagerOptions.xml";
-            string configSettingFile = settingDir + @"\" + settingFileName;
+            string configSettingFile = Path.Combine(settingDir, settingFileName);
             if (!File.Exists(configSettingFile))
             {
                 try
@@ -415,11 +416,11 @@ namespace SquadManagerRemoteViewer
                                 }
                             }
 
-                            Server s = new Server(host, username);
+                            Server s = new Server(servernode.Attributes["Name"].Value, host, username);
                             s.Password = pass;
                             if (port > -1)
                             {
-                                s.Port = port;
+                                s.Port = (uint)port;
                             }
 
                             if (color != "")
@@ -467,7 +468,7 @@ namespace SquadManagerRemoteViewer
             string settingDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
 
             string settingFileName = "SquadManagerOptions.xml";
-            string configSettingFile = settingDir + @"\" + settingFileName;
+            string configSettingFile = Path.Combine(settingDir, settingFileName);
             if (!File.Exists(configSettingFile))
             {
                 try
@@ -509,7 +510,7 @@ namespace SquadManagerRemoteViewer
                     foreach (Server s in serverMRU.ToArray())
                     {
                         textWriter.WriteStartElement("", "Server", defaultNameSpace);
-                        textWriter.WriteAttributeString("Name", s.ToString());
+                        textWriter.WriteAttributeString("Name", s.Name);
                         
                         textWriter.WriteElementString("Host", defaultNameSpace, s.Host);
                         textWriter.WriteElementString("Username", defaultNameSpace, s.Username);
@@ -557,9 +558,9 @@ namespace SquadManagerRemoteViewer
             }
 
             // attach new client, pass the data cache and the custom scene post handler
-            ConnectionChanged(ConnectionState.Connecting);
+            ConnectionChanged(ConnectionState.CONNECTING);
             currentServer = s;
-            layoutMaster = new NetworkingClient(s.Host, s.Username, s.Password, s.Port);
+            layoutMaster = new NetworkingClient(s.Host, s.Username, s.Password, (int)s.Port);
             layoutMaster.OnConnectionChange += new NetworkConnectionChanged(ConnectionChanged);
             layoutMaster.OnInformationalFeedback += new NetworkInformationalFeedback(printStatus);
             layoutMaster.OnDisconnection += new NetworkInformationalFeedback(disconnected);
@@ -628,17 +629,17 @@ namespace SquadManagerRemoteViewer
             Image stateImage = Properties.Resources.notConnected;
             string text = "";
 
-            if (state == ConnectionState.Connecting)
+            if (state == ConnectionState.CONNECTING)
             {
                 stateImage = Properties.Resources.connectionPending;
                 text = "Verbindung wird aufgebaut...";
             }
 
-            if (state == ConnectionState.Connected)
+            if (state == ConnectionState.CONNECTED)
             {
                 enableDisc = true;
                 stateImage = Properties.Resources.connected;
-                text = currentServer.ToString();
+                text = currentServer.Name;
             }
 
             instance.BeginInvoke(new DelegateHelper(() =>
@@ -656,7 +657,7 @@ namespace SquadManagerRemoteViewer
             if (connectionDialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
             {
                 // create a server instance that represents the data the user entered
-                Server s = new Server(connectionDialog.Host, connectionDialog.Username);
+                Server s = new Server(connectionDialog.Username + "@" + connectionDialog.Host, connectionDialog.Host, connectionDialog.Username);
                 s.Port = connectionDialog.Port;
                 s.Password = connectionDialog.Password;
                 connectToServer(s);
@@ -697,7 +698,7 @@ namespace SquadManagerRemoteViewer
         // cuts all connections. used on exit and on resetting the connection
         private void disconnect()
         {
-            ConnectionChanged(ConnectionState.NotConnected);
+            ConnectionChanged(ConnectionState.NOT_CONNECTED);
 
             layout.setMaster(null);
 
@@ -731,7 +732,7 @@ namespace SquadManagerRemoteViewer
                 {
                     ToolStripMenuItem mruItem = new System.Windows.Forms.ToolStripMenuItem();
 
-                    mruItem.Text = mruServer.ToString();
+                    mruItem.Text = mruServer.Name;
                     mruItem.Tag = mruServer;
                     mruItem.Click += new EventHandler(serverMRU_Click);
 
@@ -770,7 +771,7 @@ namespace SquadManagerRemoteViewer
             FolderBrowserDialog dirDialog = new FolderBrowserDialog();
             if (dirDialog.ShowDialog() == DialogResult.OK)
             {
-                int numStored = imageCache.storeAllImages(dirDialog.SelectedPath + "\\");
+                int numStored = imageCache.storeAllImages(dirDialog.SelectedPath + Path.DirectorySeparatorChar);
                 printStatus(String.Format("{0} Bilder gespeichert", numStored));
             }
         }
@@ -782,7 +783,7 @@ namespace SquadManagerRemoteViewer
             FolderBrowserDialog dirDialog = new FolderBrowserDialog();
             if (dirDialog.ShowDialog() == DialogResult.OK)
             {
-                int numStored = imageCache.loadAllImages(dirDialog.SelectedPath + "\\");
+                int numStored = imageCache.loadAllImages(dirDialog.SelectedPath + Path.DirectorySeparatorChar);
                 printStatus(String.Format("{0} Bilder geladen", numStored));
             }
         }
