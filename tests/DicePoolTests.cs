@@ -3,6 +3,9 @@ using System.Linq;
 using DicePoolServiceProvider;
 using Xunit;
 
+// libgdiplus and the Windows Forms of Mono are not safe to use from parallel test threads
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace Tests
 {
     [Collection("DicePool")]

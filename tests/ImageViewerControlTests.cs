@@ -301,5 +301,17 @@ namespace Tests
             master.CalibrationData = 4;
             Assert.True(slave.IsCalibrated && slave.CalibrationData == 4);
         }
+
+        [Fact]
+        public void FogLinesUpWithTheImageWhenTheViewCutsOnlyOneSideOfIt()
+        {
+            Viewer v = new Viewer { Size = new Size(200, 50) }, s = new Viewer { Size = new Size(200, 50) };
+            s.setMaster(v);
+            v.FogOfWar.addRect(new Rectangle(150, 120, 100, 50));
+            v.ZoomFactor = 0.5;
+            v.Center = new Point(200, 140);                     // the whole width, a strip of the height: the rect is at (75,15)-(125,40)
+            foreach (Bitmap b in new[] { v.Render(), s.Render() })
+                Assert.True(near(b, 76, 16, Color.White, 0) && near(b, 123, 38, Color.White, 0) && !near(b, 73, 13, Color.White, 0) && !near(b, 126, 41, Color.White, 0));
+        }
     }
 }

@@ -110,8 +110,10 @@ namespace ImageViewer
                 using (ImageAttributes ia = new ImageAttributes())
                 {
                     ia.SetColorMatrix(new ColorMatrix { Matrix33 = 0.5f });
-                    PointF[] pts = { dest.Location, new PointF(dest.Right, dest.Top), new PointF(dest.Left, dest.Bottom) };
-                    g.DrawImage(m_overlay, pts, src, GraphicsUnit.Pixel, ia);
+                    // Rectangle form: libgdiplus misplaces the PointF[] form (src spanning the image in one direction only, any transform)
+                    Rectangle d = Rectangle.Round(dest);
+                    float sx = src.Width / dest.Width, sy = src.Height / dest.Height;
+                    g.DrawImage(m_overlay, d, src.X + (d.X - dest.X) * sx, src.Y + (d.Y - dest.Y) * sy, d.Width * sx, d.Height * sy, GraphicsUnit.Pixel, ia);
                 }
             }
         }
