@@ -114,12 +114,12 @@ namespace Squad_Manager.Actors
 
         public string Filename
         {
-            get { return m_filename.Substring(m_filename.LastIndexOf("\\") + 1); }
+            get { return Path.GetFileName(m_filename); }
         }
 
         public string Filepath
         {
-            get { return m_filename.Substring(0, m_filename.LastIndexOf("\\")); }
+            get { return Path.GetDirectoryName(m_filename); }
         }
 
         public string FilenameFull

@@ -286,22 +286,22 @@ namespace Squad_Manager.Actors
 
 		private void probeSubErinnerung_Click(object sender, EventArgs e)
 		{
-            _character.attributeTest(Squad_Manager.Attribute.Type.LOG, Squad_Manager.Attribute.Type.WIL);
+            _character.attributeTest(Attribute.Type.LOG, Attribute.Type.WIL);
 		}
 
 		private void probeSubHeben_Click(object sender, EventArgs e)
 		{
-            _character.attributeTest(Squad_Manager.Attribute.Type.STR, Squad_Manager.Attribute.Type.BOD);
+            _character.attributeTest(Attribute.Type.STR, Attribute.Type.BOD);
 		}
 
 		private void probeSubMenschenkenntnis_Click(object sender, EventArgs e)
 		{
-            _character.attributeTest(Squad_Manager.Attribute.Type.INT, Squad_Manager.Attribute.Type.CHA);
+            _character.attributeTest(Attribute.Type.INT, Attribute.Type.CHA);
 		}
 
 		private void probeSubSelbstbeherrschung_Click(object sender, EventArgs e)
 		{
-            _character.attributeTest(Squad_Manager.Attribute.Type.WIL, Squad_Manager.Attribute.Type.CHA);
+            _character.attributeTest(Attribute.Type.WIL, Attribute.Type.CHA);
 		}
 
 		private void edgepunktAusgebenToolStripMenuItem_Click(object sender, EventArgs e)
@@ -478,7 +478,7 @@ namespace Squad_Manager.Actors
         {
             if (_character.C.activeWeapon != null)
             {
-                _character.C.activeWeapon.shoot(Weapon.AttackMode.FullAuto);
+                _character.C.activeWeapon.shoot(Weapon.AttackMode.SuppressiveFire);
             }
         }
 

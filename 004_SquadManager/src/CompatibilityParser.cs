@@ -6,6 +6,8 @@ using System.Xml.XPath;
 using System.Drawing;
 using Squad_Manager.Equipment;
 using System.Globalization;
+using Squad_Manager.UI;
+using Attribute = Squad_Manager.Actors.Attribute;
 
 namespace Squad_Manager.Technical
 {
@@ -717,7 +719,7 @@ namespace Squad_Manager.Technical
                         }
                         else if (fireMode == "FA")
                         {
-                            fmf |= Weapon.FireModeFlag.FullAutomatic;
+                            fmf |= Weapon.FireModeFlag.FullAuto;
                         }
                     }
 

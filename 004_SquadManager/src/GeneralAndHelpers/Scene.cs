@@ -168,7 +168,7 @@ namespace Squad_Manager.General
             }
 
             bool isAutosave = filename == getAutosaveFilename();
-            string dirname = Path.GetDirectoryName(filename) + "\\";
+            string dirname = Path.GetDirectoryName(filename) + Path.DirectorySeparatorChar;
             try
             {
                 XmlTextWriter writer = new XmlTextWriter(filename, Encoding.UTF8);
@@ -249,7 +249,7 @@ namespace Squad_Manager.General
                     {
                         bool hasNoFilename = string.IsNullOrWhiteSpace(am.FilenameFull);
                         if (!string.IsNullOrWhiteSpace(am.TempFilename) &&
-                            am.TempFilename.Substring(am.TempFilename.LastIndexOf("\\") + 1).StartsWith("autosave - "))
+                            am.TempFilename.Substring(am.TempFilename.LastIndexOf(Path.DirectorySeparatorChar) + 1).StartsWith("autosave - "))
                         {
                             // first we delete the old file that's no longer associated with the actor
                             File.Delete(am.TempFilename);
@@ -266,7 +266,7 @@ namespace Squad_Manager.General
                             do
                             {
                                 file = charDir +
-                                    "\\" + subDir + " - " + safeName + prepend + ".xml";
+                                    Path.DirectorySeparatorChar + subDir + " - " + safeName + prepend + ".xml";
                                 prepend = " (" + (num++) + ")";
                             }
                             while (File.Exists(file));
@@ -401,7 +401,7 @@ namespace Squad_Manager.General
         {
             string defDir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             string autoName = "autosave.srscene";
-            string file = defDir + "\\" + autoName;
+            string file = defDir + Path.DirectorySeparatorChar + autoName;
             return file;
         }
 
@@ -502,7 +502,7 @@ namespace Squad_Manager.General
             {
                 m_actors.Remove(am);
                 if (!string.IsNullOrWhiteSpace(am.TempFilename) && string.IsNullOrWhiteSpace(am.FilenameFull) &&
-                    am.TempFilename.Substring(am.TempFilename.LastIndexOf("\\") + 1).StartsWith("autosave - "))
+                    am.TempFilename.Substring(am.TempFilename.LastIndexOf(Path.DirectorySeparatorChar) + 1).StartsWith("autosave - "))
                 {
                     File.Delete(am.TempFilename);
                 }
@@ -611,7 +611,7 @@ namespace Squad_Manager.General
             m_errors = "";
             try
             {
-                string dirname = Path.GetDirectoryName(m_myFilename) + "\\";
+                string dirname = Path.GetDirectoryName(m_myFilename) + Path.DirectorySeparatorChar;
                 XmlDocument doc = new XmlDocument();
                 doc.XmlResolver = null;
 
@@ -644,8 +644,8 @@ namespace Squad_Manager.General
 
                         if (!File.Exists(m_floorplan) && File.Exists(dirname + m_floorplan))
                             m_floorplan = dirname + m_floorplan;
-                        if (!File.Exists(m_floorplan) && File.Exists(Options.getDefaultDirectory(Options.DefaultDirectory.BLUEPRINTS) + "\\" + m_floorplan))
-                            m_floorplan = Options.getDefaultDirectory(Options.DefaultDirectory.BLUEPRINTS) + "\\" + m_floorplan;
+                        if (!File.Exists(m_floorplan) && File.Exists(Options.getDefaultDirectory(Options.DefaultDirectory.BLUEPRINTS) + Path.DirectorySeparatorChar + m_floorplan))
+                            m_floorplan = Options.getDefaultDirectory(Options.DefaultDirectory.BLUEPRINTS) + Path.DirectorySeparatorChar + m_floorplan;
 
                         if (!File.Exists(m_floorplan))
                         {
@@ -662,8 +662,8 @@ namespace Squad_Manager.General
 
                         if (!File.Exists(filename) && File.Exists(dirname + filename))
                             filename = dirname + filename;
-                        if (!File.Exists(filename) && File.Exists(Options.getDefaultDirectory(Options.DefaultDirectory.CHARACTERS) + "\\" + filename))
-                            filename = Options.getDefaultDirectory(Options.DefaultDirectory.CHARACTERS) + "\\" + filename;
+                        if (!File.Exists(filename) && File.Exists(Options.getDefaultDirectory(Options.DefaultDirectory.CHARACTERS) + Path.DirectorySeparatorChar + filename))
+                            filename = Options.getDefaultDirectory(Options.DefaultDirectory.CHARACTERS) + Path.DirectorySeparatorChar + filename;
 
                         bool isNPC = Options.characterIsNPC(filename);
 
@@ -726,12 +726,14 @@ namespace Squad_Manager.General
             }
             catch (System.Xml.Schema.XmlSchemaValidationException e)
             {
+                m_myFilename = null;
                 MessageBox.Show(Squad_Manager.UI.Messages.AnErrorOccuredWhileCheckingTheScene + e.Message +
                     Squad_Manager.UI.Messages.ThisUsuallyIndicatesAnOutdatedFile,
                     Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
             catch (Exception e)
             {
+                m_myFilename = null;
                 MessageBox.Show(Squad_Manager.UI.Messages.AGeneralErrorOccuredWhileLoadingTheScene + e.Message,
                     Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }

@@ -2,6 +2,9 @@ using System;
 using System.Drawing;
 using System.ComponentModel;
 using System.Windows.Forms;
+using Squad_Manager.Actors;
+using Squad_Manager.UI;
+using Attribute = Squad_Manager.Actors.Attribute;
 
 namespace Squad_Manager
 {
@@ -76,7 +79,7 @@ namespace Squad_Manager
 	    Text = String.Format ("Zustandsmonitor {0}",
 				  m_char.C.Name);
 	    labelKon.Text = String.Format ("{0}",
-					   m_char.C.getAttributeValue(Attribute.Type.KON, false));
+					   m_char.C.getAttributeValue(Attribute.Type.BOD, false));
 	    labelWil.Text = String.Format ("{0}",
 					   m_char.C.getAttributeValue(Attribute.Type.WIL, false));
 	    if (m_char.C.isUnconscious()) {
@@ -91,7 +94,7 @@ namespace Squad_Manager
 	    physDamageBar.setDamage(m_char.C.getCurrentDamage(false));
 	    stunDamageBar.setDamage(m_char.C.getCurrentDamage(true));
 
-	    overflowBar.setBoxes(m_char.C.getAttributeValue(Attribute.Type.KON, false));
+	    overflowBar.setBoxes(m_char.C.getAttributeValue(Attribute.Type.BOD, false));
 	    overflowBar.setOverflow(m_char.C.getCurrentOverflow());
 	    if (m_char.C.isDead()) {
 		checkDeath.Checked = true;
@@ -425,10 +428,10 @@ namespace Squad_Manager
 		int sdmg = stunDamageBar.getDamage();
 
 		if (barId == -1 && checkDeath.Checked){
-		    odmg = 1 + m_char.C.getAttributeValue (Attribute.Type.KON,
+		    odmg = 1 + m_char.C.getAttributeValue (Attribute.Type.BOD,
 							   false);
 		} else {
-		    if (odmg < m_char.C.getAttributeValue (Attribute.Type.KON,
+		    if (odmg < m_char.C.getAttributeValue (Attribute.Type.BOD,
 							   false)) {
 			checkDeath.Checked = false;
 		    }

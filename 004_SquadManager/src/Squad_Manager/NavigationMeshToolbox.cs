@@ -10,6 +10,7 @@ using UmbraImageLib;
 using VisiLibity;
 using std;
 using ImageViewer;
+using Squad_Manager.UI;
 
 namespace Squad_Manager
 {
@@ -65,7 +66,7 @@ namespace Squad_Manager
         private readonly LinkedList<PortalCandidate> m_doors = new LinkedList<PortalCandidate>();
         private readonly LinkedList<PortalCandidate> m_candidates = new LinkedList<PortalCandidate>();
 
-        private MeshManager m_manager = null;
+        private MeshManager.MeshManager m_manager = null;
 
         private System.Windows.Forms.Button btnOK;
         private System.Windows.Forms.SplitContainer splitContainer1;
@@ -78,7 +79,7 @@ namespace Squad_Manager
         private System.Windows.Forms.RadioButton radioCursor;
         private System.ComponentModel.Container components;
 
-        public MeshManager Manager { get { return m_manager; } }
+        public MeshManager.MeshManager Manager { get { return m_manager; } }
         public double Epsilon { get { return m_epsilon; } }
 
         #region threaded Functions
@@ -115,8 +116,8 @@ namespace Squad_Manager
 
         private unsafe static bool isInside(Polygon* inner, Polygon* outer)
         {
-            for (uint i = 0; i < (uint)((*(int*)((byte*)inner + 16) - *(int*)((byte*)inner + 12)) >> 4); ++i)
-                if (!Module1.die(Module1.daq(inner, i), outer, 0.0))
+            for (uint i = 0; i < inner->n(); ++i)
+                if (!(*inner)[i].@in(outer, 0.0))
                     return false;
 
             return true;

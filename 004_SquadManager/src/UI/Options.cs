@@ -99,12 +99,13 @@ namespace Squad_Manager.UI
             formatter = new System.Globalization.CultureInfo("");
             string dir = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData);
             string file = "SquadManagerOptions.xml";
-            fullFilename = dir + @"\" + file;
+            fullFilename = System.IO.Path.Combine(dir, file);
             // if necessary, we create the options file in the AppData folder
             if (!System.IO.File.Exists(fullFilename))
             {
                 try
                 {
+                    System.IO.Directory.CreateDirectory(dir); // a new account on Mono may lack it
                     System.IO.File.Copy(Form1.getRootDir() + file, fullFilename);
                 }
                 catch
@@ -145,7 +146,7 @@ namespace Squad_Manager.UI
                 w.WriteStartDocument(true);
                 w.WriteStartElement("", "SRSquadManager", schema);
                 w.WriteStartElement("", "Options", schema);
-                w.WriteComment(string.Format(Squad_Manager.Messages.ExportedOn_0_by_1_v_2_, DateTime.Now, Application.ProductName, Application.ProductVersion));
+                w.WriteComment(string.Format(Squad_Manager.UI.Messages.ExportedOn_0_by_1_v_2_, DateTime.Now, Application.ProductName, Application.ProductVersion));
 
                 w.WriteStartElement("", "Directories", schema);
                 for (int i = 0; i < defaultDirectories.Length; ++i)
@@ -335,7 +336,7 @@ namespace Squad_Manager.UI
             }
             catch (Exception e)
             {
-                MessageBox.Show(Squad_Manager.Messages.ErrorWhileSavingTheOptions + e.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Squad_Manager.UI.Messages.ErrorWhileSavingTheOptions + e.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
         private static void loadConfig()
@@ -360,7 +361,7 @@ namespace Squad_Manager.UI
                 }
 
                 if (optsNode == null)
-                    throw new Exception(Squad_Manager.Messages.NoDataFoundInConfigurationFile);
+                    throw new Exception(Squad_Manager.UI.Messages.NoDataFoundInConfigurationFile);
                 
                 foreach (XmlNode n in optsNode.ChildNodes)
                 {
@@ -532,11 +533,11 @@ namespace Squad_Manager.UI
 			} 
             catch(System.Xml.Schema.XmlSchemaValidationException ex)
             {
-                MessageBox.Show(Squad_Manager.Messages.AnErrorOccuredWhileCheckingTheConfiguration + ex.Message + Squad_Manager.Messages.ThisUsuallyIndicatesAnOutdatedFile, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Squad_Manager.UI.Messages.AnErrorOccuredWhileCheckingTheConfiguration + ex.Message + Squad_Manager.UI.Messages.ThisUsuallyIndicatesAnOutdatedFile, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
 			}
             catch (Exception ex)
             {
-                MessageBox.Show(Squad_Manager.Messages.AGeneralErrorOccuredWhileLoadingTheConfiguration + ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
+                MessageBox.Show(Squad_Manager.UI.Messages.AGeneralErrorOccuredWhileLoadingTheConfiguration + ex.Message, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 

@@ -349,6 +349,7 @@ namespace SquadManagerRemoteViewer
             {
                 try
                 {
+                    Directory.CreateDirectory(settingDir); // a new account on Mono may lack it
                     File.Copy(rootDir + settingFileName, configSettingFile);
                 }
                 catch (Exception)

@@ -40,12 +40,12 @@ namespace Squad_Manager.Actors
                         break;
 
                     case Commlink.Mode.ColdVR:
-                        response = (int)(m_commlink.Response) + m_commlink.ResponseModifier + m_char.C.getAttributeValue(Attribute.Type.Intuition);
+                        response = (int)(m_commlink.Response) + m_commlink.ResponseModifier + m_char.C.getAttributeValue(Attribute.Type.INT);
                         passes = 2;
                         break;
 
                     case Commlink.Mode.HotVR:
-                        response = (int)(m_commlink.Response) + m_commlink.ResponseModifier + m_char.C.getAttributeValue(Attribute.Type.Intuition) + 1;
+                        response = (int)(m_commlink.Response) + m_commlink.ResponseModifier + m_char.C.getAttributeValue(Attribute.Type.INT) + 1;
                         passes = 3;
                         break;
                 }
@@ -70,7 +70,7 @@ namespace Squad_Manager.Actors
 
         public int getBaseInitiative()
         {
-            return (int)(m_commlink.Response) + m_commlink.ResponseModifier + m_char.C.getAttributeValue(Attribute.Type.Intuition);
+            return (int)(m_commlink.Response) + m_commlink.ResponseModifier + m_char.C.getAttributeValue(Attribute.Type.INT);
         }
 
         public override bool canAct()

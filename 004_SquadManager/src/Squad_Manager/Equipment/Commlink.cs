@@ -116,7 +116,7 @@ namespace Squad_Manager.Equipment
                 UI.AskForTestResult netResult = new UI.AskForTestResult(playerName, UI.Messages.Response, (int)Response + ResponseModifier,
                     UI.Messages.System, (int)System + SystemModifier, 0);
                 netResult.ShowDialog();
-                restartTime = 10/netResult.Hits+1;
+                restartTime = 10/Math.Max(netResult.Hits, 1)+1;
             }
             foreach(MatrixProgram p in programs)
             {

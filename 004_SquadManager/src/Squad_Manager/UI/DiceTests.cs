@@ -802,13 +802,13 @@ namespace Squad_Manager.UI {
 		#region Tests
 		public void switchToTest(TestResult.testType type) {
 			switch(type) {
-				case TestResult.testType.SuccessTest:
+				case TestResult.testType.SUCCESS:
 					tabControl1.SelectedTab = tabSuccessTest;
 					break;
-				case TestResult.testType.OpposedTest:
+				case TestResult.testType.OPPOSED:
 					tabControl1.SelectedTab = tabOpposedTest;
 					break;
-				case TestResult.testType.ExtendedTest:
+				case TestResult.testType.EXTENDED:
 					tabControl1.SelectedTab = tabExtendedTest;
 					break;
 				default:
@@ -817,7 +817,7 @@ namespace Squad_Manager.UI {
 		}
 
 		public void prepareTest(int attribute, int skill, int edge, int modifiers, int target) {
-			switchToTest(TestResult.testType.SuccessTest);
+			switchToTest(TestResult.testType.SUCCESS);
 			numSucAttr.Value = attribute;
 			numSucSkill.Value = skill;
 			numSucEdge.Value = edge;
@@ -827,7 +827,7 @@ namespace Squad_Manager.UI {
 		}
 
 		public void prepareTest(int attributeA, int skillA, int edgeA, int attributeB, int skillB, int edgeB, int modA, int modB) {
-			switchToTest(TestResult.testType.OpposedTest);
+			switchToTest(TestResult.testType.OPPOSED);
 			numOppAttrA.Value = attributeA;
 			numOppSkillA.Value = skillA;
 			numOppEdgeA.Value = edgeA;
@@ -841,7 +841,7 @@ namespace Squad_Manager.UI {
 		}
 
 		public void prepareTest(int attribute, int skill, int edge, int modifiers, int target, bool rushTheJob) {
-			switchToTest(TestResult.testType.ExtendedTest);
+			switchToTest(TestResult.testType.EXTENDED);
 			numExtAttr.Value = attribute;
 			numExtSkill.Value = skill;
 			numExtEdge.Value = edge;
@@ -860,7 +860,7 @@ namespace Squad_Manager.UI {
 				//don't add normal edge, if using a character's
 				edge = 0;
 				if(checkSucEdge.Checked && m_usingEdge.C.useEdge()) {
-					edge = m_usingEdge.C.getAttributeValue(Attribute.Type.Edge);
+					edge = m_usingEdge.C.getAttributeValue(Attribute.Type.EDG);
 				}
 			}
 			int mod = Decimal.ToInt32(numSucMod.Value);
@@ -927,7 +927,7 @@ namespace Squad_Manager.UI {
 				//don't add normal edge, if using a character's
 				edgeA = 0;
 				if(checkOppEdge.Checked && m_usingEdge.C.useEdge()) {
-					edgeA = m_usingEdge.C.getAttributeValue(Attribute.Type.Edge, false);
+					edgeA = m_usingEdge.C.getAttributeValue(Attribute.Type.EDG, false);
 				}
 			}
 			int attributeB = Decimal.ToInt32(numOppAttrB.Value);
@@ -1021,7 +1021,7 @@ namespace Squad_Manager.UI {
 				//don't add normal edge, if using a character's
 				edge = 0;
 				if(checkExtEdge.Checked && m_usingEdge.C.useEdge()) {
-					edge = m_usingEdge.C.getAttributeValue(Attribute.Type.Edge, false);
+					edge = m_usingEdge.C.getAttributeValue(Attribute.Type.EDG, false);
 				}
 			}
 			target = Decimal.ToInt32(numExtTarget.Value);
@@ -1091,7 +1091,7 @@ namespace Squad_Manager.UI {
 			//get edge
 			int edge = Convert.ToInt32(numSucEdge.Value);
 			if((m_usingEdge != null) && checkSucEdge.Checked) {
-				edge = m_usingEdge.C.getAttributeValue(Attribute.Type.Edge);
+				edge = m_usingEdge.C.getAttributeValue(Attribute.Type.EDG);
 				if(HouseRules.isInEffect(HouseRules.Rules.OnlyUseRemainingEdgeDice)) {
 					edge = m_usingEdge.C.getRemainingEdge();
 				}
@@ -1161,7 +1161,7 @@ namespace Squad_Manager.UI {
 				//register handler on new char
 				m_usingEdge.C.OnEdgeChange += m_edgeChangedHandler;
 				//call charEdgeChanged to do the adapting
-				charEdgeChanged(m_usingEdge.C.getRemainingEdge(), m_usingEdge.C.getAttributeValue(Attribute.Type.Edge, false));
+				charEdgeChanged(m_usingEdge.C.getRemainingEdge(), m_usingEdge.C.getAttributeValue(Attribute.Type.EDG, false));
 			} else {
 				numSucEdge.Visible = true;
 				labelSucEdge.Visible = true;

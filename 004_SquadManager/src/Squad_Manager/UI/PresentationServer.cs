@@ -219,7 +219,7 @@ namespace Squad_Manager.UI
 
 		public void playSoundAtClients( string filename, bool loop )
 		{
-			string shortenedName = filename.Substring( filename.LastIndexOf( "\\" ) + 1 );
+			string shortenedName = filename.Substring( filename.LastIndexOf( Path.DirectorySeparatorChar ) + 1 );
 			FileStream stream = File.OpenRead( filename );
 			if( stream.Length >= 10 * 1024 * 1024 ) // 10 mb is too much data being sent on a network.
 			{

@@ -268,7 +268,7 @@ namespace Squad_Manager.Actors
 			int edge = 0;
 			if (useEdge && P.BaseCharacter.C.useEdge())
 			{
-				edge = P.BaseCharacter.C.getAttributeValue(Attribute.Type.EDGE);
+				edge = P.BaseCharacter.C.getAttributeValue(Attribute.Type.EDG);
 				if (HouseRules.isInEffect(HouseRules.Rules.OnlyUseRemainingEdgeDice))
 				{
 					edge = P.BaseCharacter.C.getRemainingEdge() + 1;
@@ -366,7 +366,7 @@ namespace Squad_Manager.Actors
 			edge = 0;
 			if (useEdge && P.BaseCharacter.C.useEdge())
 			{
-				edge = P.BaseCharacter.C.getAttributeValue(Attribute.Type.EDGE);
+				edge = P.BaseCharacter.C.getAttributeValue(Attribute.Type.EDG);
 				if (HouseRules.isInEffect(HouseRules.Rules.OnlyUseRemainingEdgeDice))
 				{
 					edge = P.BaseCharacter.C.getRemainingEdge() + 1;

@@ -4,7 +4,6 @@ using System.Drawing;
 using System.ComponentModel;
 using Squad_Manager.Actors;
 using Squad_Manager.Technical;
-using Squad_Manager.Actors.UI;
 
 namespace Squad_Manager.UI
 {
@@ -24,9 +23,9 @@ namespace Squad_Manager.UI
         {
             this.m_act = character;
             m_act.Box = this;
-            m_act.OnSelectionChanged += new ActorSelectionChangedEventHandler(charSelected);
-            m_act.OnUpdateRequired += new ActorForceUpdate(updateView);
-            m_act.OnShowMessage += new ActorMessageEventHandler(charShowMessage);
+            m_act.OnSelectionChanged += new ActorManager.ActorSelectionChangedEventHandler(charSelected);
+            m_act.OnUpdateRequired += new ActorManager.ActorForceUpdate(updateView);
+            m_act.OnShowMessage += new ActorManager.ActorMessageEventHandler(charShowMessage);
             m_act.A.OnDamageRatioChange += new ActorDamageRatioChangedEventHandler(charDamageChanged);
             m_act.A.OnInitiativeChange += new ActorInitiativeChangedEventHandler(charIniChanged);
             m_act.A.OnPortraitChange += new ActorPortraitChangedEventHandler(charPortraitChanged);
@@ -50,7 +49,10 @@ namespace Squad_Manager.UI
         void ContextMenuStrip_Opening(object sender, CancelEventArgs e)
         {
             ContextMenuStrip cms = (ContextMenuStrip)sender;
+            cms.Opening -= ContextMenuStrip_Opening; // Show raises Opening again (endless on Mono)
             cms.Show(cms.Location, ToolStripDropDownDirection.Left);
+            cms.Opening += ContextMenuStrip_Opening;
+            e.Cancel = true;
         }
 
         void charShowMessage(ActorManager sender, string message)
@@ -61,7 +63,7 @@ namespace Squad_Manager.UI
 
         void charKnockedDown()
         {
-            BalloonTip bt = new BalloonTip(String.Format(Squad_Manager.Messages._0_WasKnockedDown, m_act.A.Name)); 
+            BalloonTip bt = new BalloonTip(String.Format(Squad_Manager.UI.Messages._0_WasKnockedDown, m_act.A.Name)); 
             bt.ShowBalloon(pictureFace); 
         }
 
@@ -93,12 +95,12 @@ namespace Squad_Manager.UI
             m_isSelected = isSelected;
             if (m_isSelected == true)
             {
-                BackColor = Squad_Manager.Form1.Highlight;
+                BackColor = Squad_Manager.UI.Form1.Highlight;
                 if (m_act.GetType() == typeof(CharManager))
                 {
                     CharManager mgr = (CharManager)m_act;
                     if (mgr.hasMarker)
-                        Squad_Manager.Form1.getInstance().getMasterLayout().forceMarkerSelected(mgr.getMarker());
+                        Squad_Manager.UI.Form1.getInstance().getMasterLayout().forceMarkerSelected(mgr.getMarker());
                 }
             }
             else BackColor = Color.Black;
@@ -171,15 +173,15 @@ namespace Squad_Manager.UI
                 Character lhsChar = ((CharManager)lhs.m_act).C;
                 Character rhsChar = ((CharManager)rhs.m_act).C;
 
-                int lhsReaction = lhsChar.getAttributeValue(Actors.Attribute.Type.REACTION, false), rhsReaction = rhsChar.getAttributeValue(Actors.Attribute.Type.REACTION, false);
+                int lhsReaction = lhsChar.getAttributeValue(Actors.Attribute.Type.REA, false), rhsReaction = rhsChar.getAttributeValue(Actors.Attribute.Type.REA, false);
                 if (lhsReaction < rhsReaction) return true;
                 else if (lhsReaction > rhsReaction) return false;
 
-                int lhsIntuition = lhsChar.getAttributeValue(Actors.Attribute.Type.INTUITION, false), rhsIntuition = rhsChar.getAttributeValue(Actors.Attribute.Type.INTUITION, false);
+                int lhsIntuition = lhsChar.getAttributeValue(Actors.Attribute.Type.INT, false), rhsIntuition = rhsChar.getAttributeValue(Actors.Attribute.Type.INT, false);
                 if (lhsIntuition < rhsIntuition) return true;
                 else if (lhsIntuition > rhsIntuition) return false;
 
-                int lhsQuickness = lhsChar.getAttributeValue(Actors.Attribute.Type.QUICKNESS, false), rhsQuickness = rhsChar.getAttributeValue(Actors.Attribute.Type.QUICKNESS, false);
+                int lhsQuickness = lhsChar.getAttributeValue(Actors.Attribute.Type.AGI, false), rhsQuickness = rhsChar.getAttributeValue(Actors.Attribute.Type.AGI, false);
                 if (lhsQuickness < rhsQuickness) return true;                
             }
 
@@ -221,15 +223,15 @@ namespace Squad_Manager.UI
                 Character lhsChar = ((CharManager)lhs.m_act).C;
                 Character rhsChar = ((CharManager)rhs.m_act).C;
 
-                int lhsReaction = lhsChar.getAttributeValue(Actors.Attribute.Type.REACTION, false), rhsReaction = rhsChar.getAttributeValue(Actors.Attribute.Type.REACTION, false);
+                int lhsReaction = lhsChar.getAttributeValue(Actors.Attribute.Type.REA, false), rhsReaction = rhsChar.getAttributeValue(Actors.Attribute.Type.REA, false);
                 if (lhsReaction > rhsReaction) return true;
                 else if (lhsReaction < rhsReaction) return false;
 
-                int lhsIntuition = lhsChar.getAttributeValue(Actors.Attribute.Type.INTUITION, false), rhsIntuition = rhsChar.getAttributeValue(Actors.Attribute.Type.INTUITION, false);
+                int lhsIntuition = lhsChar.getAttributeValue(Actors.Attribute.Type.INT, false), rhsIntuition = rhsChar.getAttributeValue(Actors.Attribute.Type.INT, false);
                 if (lhsIntuition > rhsIntuition) return true;
                 else if (lhsIntuition < rhsIntuition) return false;
 
-                int lhsQuickness = lhsChar.getAttributeValue(Actors.Attribute.Type.QUICKNESS, false), rhsQuickness = rhsChar.getAttributeValue(Actors.Attribute.Type.QUICKNESS, false);
+                int lhsQuickness = lhsChar.getAttributeValue(Actors.Attribute.Type.AGI, false), rhsQuickness = rhsChar.getAttributeValue(Actors.Attribute.Type.AGI, false);
                 if (lhsQuickness > rhsQuickness) return true;
             }
 

@@ -137,37 +137,37 @@ namespace PluginManager
                 Squad_Manager.Actors.Attribute.Type t;
                 switch (type)
                 {
-                    case SquadManagerPluginInterfaces.Attribute.Type.Body:
+                    case SquadManagerPluginInterfaces.Attribute.Type.BOD:
                         t = Squad_Manager.Actors.Attribute.Type.BOD;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Agility:
+                    case SquadManagerPluginInterfaces.Attribute.Type.AGI:
                         t = Squad_Manager.Actors.Attribute.Type.AGI;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Reaction:
+                    case SquadManagerPluginInterfaces.Attribute.Type.REA:
                         t = Squad_Manager.Actors.Attribute.Type.REA;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Strength:
+                    case SquadManagerPluginInterfaces.Attribute.Type.STR:
                         t = Squad_Manager.Actors.Attribute.Type.STR;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Charisma:
+                    case SquadManagerPluginInterfaces.Attribute.Type.CHA:
                         t = Squad_Manager.Actors.Attribute.Type.CHA;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Intuition:
+                    case SquadManagerPluginInterfaces.Attribute.Type.INT:
                         t = Squad_Manager.Actors.Attribute.Type.INT;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Logic:
+                    case SquadManagerPluginInterfaces.Attribute.Type.LOG:
                         t = Squad_Manager.Actors.Attribute.Type.LOG;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Willpower:
+                    case SquadManagerPluginInterfaces.Attribute.Type.WIL:
                         t = Squad_Manager.Actors.Attribute.Type.WIL;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Edge:
+                    case SquadManagerPluginInterfaces.Attribute.Type.EDG:
                         t = Squad_Manager.Actors.Attribute.Type.EDG;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Magic:
+                    case SquadManagerPluginInterfaces.Attribute.Type.MAG:
                         t = Squad_Manager.Actors.Attribute.Type.MAG;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Resonance:
+                    case SquadManagerPluginInterfaces.Attribute.Type.RES:
                         t = Squad_Manager.Actors.Attribute.Type.RES;
                         break;
                     default:
@@ -185,19 +185,19 @@ namespace PluginManager
                 Commlink com        = ((PersonaManager)Actor).P.BaseCommlink;
                 switch (type)
                 {
-                    case SquadManagerPluginInterfaces.Attribute.Type.Firewall:
+                    case SquadManagerPluginInterfaces.Attribute.Type.FIREWALL:
                         naturalValue = (int)com.Firewall;
                         currentModifier = com.FirewallModifier;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Response:
+                    case SquadManagerPluginInterfaces.Attribute.Type.RESPONSE:
                         naturalValue = (int)com.Response;
                         currentModifier = com.ResponseModifier;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.Signal:
+                    case SquadManagerPluginInterfaces.Attribute.Type.SIGNAL:
                         naturalValue = (int)com.Signal;
                         currentModifier = com.SignalModifier;
                         break;
-                    case SquadManagerPluginInterfaces.Attribute.Type.System:
+                    case SquadManagerPluginInterfaces.Attribute.Type.SYSTEM:
                         naturalValue = (int)com.System;
                         currentModifier = com.SystemModifier;
                         break;

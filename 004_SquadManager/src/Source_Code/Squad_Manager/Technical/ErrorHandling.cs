@@ -27,7 +27,7 @@ namespace Squad_Manager.Technical
             {
                 // This text is always added, making the file longer over time
                 // if it is not deleted.
-                errorFile = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + "\\" + errorReportFileName, FileMode.Append);
+                errorFile = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + Path.DirectorySeparatorChar + errorReportFileName, FileMode.Append);
                 errorWriter = new StreamWriter(errorFile);
                 errorWriter.AutoFlush = true;
                 errorWriter.WriteLine("SR SQUAD MANAGER ERROR REPORT");
@@ -64,7 +64,7 @@ namespace Squad_Manager.Technical
                     }
                 }
 
-                String optionsFileName = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + @"\SquadManagerOptions.xml";
+                String optionsFileName = Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData) + Path.DirectorySeparatorChar + "SquadManagerOptions.xml";
                 errorWriter.WriteLine("");
                 errorWriter.WriteLine("Options ({0}):", optionsFileName);
                 {

@@ -1139,7 +1139,7 @@ namespace Squad_Manager.Actors
                 {
                     if (a.Caliber == caliber)
                     {
-                        if (damage == Weapon.DamageType.UNSET || damage == a.DamageType)
+                        if (damage == a.DamageType)
                         {
                             compatibles.Add(a);
                         }

@@ -41,7 +41,7 @@ namespace Squad_Manager.UI {
                 if(rb == Options.Rulebook.UNKNOWN) continue;
                 Options.RulebookHelper helper = new Options.RulebookHelper(rb);
                 CheckState cs = (Options.isRulebookActive(rb) ? CheckState.Checked : CheckState.Unchecked);
-                if(rb==Options.Rulebook.BASIC_RULES)
+                if(rb==Options.Rulebook.Shadowrun4)
                     cs = CheckState.Indeterminate;
                 checkRulebooks.Items.Add(helper, cs);
                 rulebooks[rb] = Options.isRulebookActive(rb);
@@ -144,7 +144,7 @@ namespace Squad_Manager.UI {
         private void checkRulebooks_ItemCheck(object sender, ItemCheckEventArgs e) {
             if (ignoreRulebookChanges) return;
             Options.RulebookHelper rb = (Options.RulebookHelper) checkRulebooks.Items[e.Index];
-            if(rb._rb == Options.Rulebook.BASIC_RULES) {
+            if(rb._rb == Options.Rulebook.Shadowrun4) {
                 e.NewValue = CheckState.Indeterminate;
                 return;
             }

@@ -961,7 +961,7 @@ namespace Squad_Manager.Equipment {
                     break;
             }
             if (bound >= rangeSpecialRange) {
-                bound = (bound - rangeSpecialRange) * ((uint)wieldingChar.getAttributeValue(Actors.Attribute.Type.Strength));
+                bound = (bound - rangeSpecialRange) * ((uint)wieldingChar.getAttributeValue(Actors.Attribute.Type.STR));
             }
             return bound;
         }
@@ -983,7 +983,7 @@ namespace Squad_Manager.Equipment {
                     break;
             }
             if (bound >= rangeSpecialRange) {
-                bound = (bound - rangeSpecialRange) * ((uint)wieldingChar.getAttributeValue(Actors.Attribute.Type.Strength));
+                bound = (bound - rangeSpecialRange) * ((uint)wieldingChar.getAttributeValue(Actors.Attribute.Type.STR));
             }
             return bound;
         }

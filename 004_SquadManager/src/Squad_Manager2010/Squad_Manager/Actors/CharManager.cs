@@ -959,27 +959,27 @@ namespace Squad_Manager.Actors
                             }
                             if ( evadeSkill != null )
                             {
-                                limit   = evadeSkill.getDice();
+                                limit   = evadeSkill.getDice(false);
                                 skillName = evadeSkill.getName();
                             }
-                            if ( (rangeSkill != null) && (rangeSkill.getDice() > limit) )
+                            if ( (rangeSkill != null) && (rangeSkill.getDice(false) > limit) )
                             {
-                                limit   = rangeSkill.getDice();
+                                limit   = rangeSkill.getDice(false);
                                 skillName = rangeSkill.getName();
                             }
                             if ( !fullDefense )
                             {
-                                if ( (hthSkill != null) && (hthSkill.getDice() > limit) )
+                                if ( (hthSkill != null) && (hthSkill.getDice(false) > limit) )
                                 {
-                                    limit   = hthSkill.getDice();
+                                    limit   = hthSkill.getDice(false);
                                     skillName = hthSkill.getName();
                                 }
                             }
                             else
                             {
-                                if ( (dodgeSkill != null) && (dodgeSkill.getDice() > limit) )
+                                if ( (dodgeSkill != null) && (dodgeSkill.getDice(false) > limit) )
                                 {
-                                    limit   = dodgeSkill.getDice();
+                                    limit   = dodgeSkill.getDice(false);
                                     skillName = dodgeSkill.getName();
                                 }
                                 if ( limit > 0 )
@@ -996,12 +996,12 @@ namespace Squad_Manager.Actors
                             {
                                 if ( evadeSkill != null )
                                 {
-                                    limit   = evadeSkill.getDice();
+                                    limit   = evadeSkill.getDice(false);
                                     skillName = evadeSkill.getName();
                                 }
-                                if ( (dodgeSkill != null) && (dodgeSkill.getDice() > limit) )
+                                if ( (dodgeSkill != null) && (dodgeSkill.getDice(false) > limit) )
                                 {
-                                    limit   = dodgeSkill.getDice();
+                                    limit   = dodgeSkill.getDice(false);
                                     skillName = dodgeSkill.getName();
                                 }
                             }
@@ -1602,7 +1602,7 @@ namespace Squad_Manager.Actors
             DiceTests dt    = Form1.getInstance().openDiceTestWindow();
             dt.charUsesEdge(this, String.Format("skill test {0}", s.Name));
             int modifier      = C.getTotalModifiers(s.getLinkedAttribute().t) + spezialization;
-            dt.prepareTest(s.getAttribute(), s.Rank, 0, modifier);
+            dt.prepareTest(s.getAttribute(), s.Rank, 0, modifier, 1);
         }
 
         /// <summary>
@@ -1622,7 +1622,7 @@ namespace Squad_Manager.Actors
             int modA        = C.getTotalModifiers(A);
             int modB        = C.getTotalModifiers(B);
             int modifier    = System.Math.Min(modA, modB);
-            dt.prepareTest(C.getAttributeValue(A, false), C.getAttributeValue(B, false), 0, modifier);
+            dt.prepareTest(C.getAttributeValue(A, false), C.getAttributeValue(B, false), 0, modifier, 1);
         }
 
         /// <summary>
@@ -2025,7 +2025,7 @@ namespace Squad_Manager.Actors
                     throw new Exception(Squad_Manager.UI.Messages.NoCharacterFoundInTheGivenFile);
                 }
 
-                backChar                = new Character(null, 0, null, null, null, null, null, null, null, null, null, 0);
+                backChar                = new Character(null, 0, null, null, null, null, null, null, null, null, null, 0, 0);
                 if ( charNode.Attributes["ID"] != null )
                 {
                     backChar.Guid   = new Guid(charNode.Attributes["ID"].Value);
@@ -2328,7 +2328,7 @@ namespace Squad_Manager.Actors
                 if ( backChar == null )
                 {
                     Squad_Manager.Technical.CompatibilityParser compat  = new Squad_Manager.Technical.CompatibilityParser(doc);
-                    bool couldBeFixed   = compat.tryToFindCharacter( out backChar );
+                    bool couldBeFixed   = compat.tryToFindCharacter( ref backChar );
 
                     if ( !silent )
                     {
@@ -2497,7 +2497,7 @@ namespace Squad_Manager.Actors
                 {
                     caliber     = Weapon.typeFromEnglishString(child.InnerText);
                 }
-                else if ( child.Name == "Damage" )
+                else if ( child.Name == "DamageType" )
                 {
                     damageType  = (Weapon.DamageType) Enum.Parse(typeof(Weapon.DamageType), child.InnerText);
                 }

@@ -1,0 +1,207 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using System.Xml;
+using Squad_Manager;
+using Squad_Manager.Actors;
+using Squad_Manager.Equipment;
+using Squad_Manager.General;
+using Squad_Manager.UI;
+using Xunit;
+using Attribute = Squad_Manager.Actors.Attribute;
+
+namespace Tests
+{
+    // issues 7 and 8: commlink programs, persona limits, matrix damage, the NPC generator and its wizard
+    [Collection("SquadManager")]
+    public class SquadManagerMatrixWizardTests
+    {
+        public SquadManagerMatrixWizardTests()
+        {
+            Options.initialize();                             // as Program.Main does before anything else
+        }
+
+        static MatrixProgram program(string english, int rank, bool loaded = false)
+        {
+            MatrixProgram p = new MatrixProgram(MatrixProgram.ProgramType.Hacking, MatrixProgram.translateEnglishProgramToLocale(english), rank);
+            p.IsActive = loaded;
+            return p;
+        }
+
+        static PersonaManager persona(Commlink link)
+        {
+            CharManager cm = new CharManager(new Character("Decker", Character.Race.NORM), true);
+            cm.addCommlink(link);
+            return cm.getPersona(link);
+        }
+
+        [Fact]
+        public void ProgramsAreSavedWithTheCommlinkAndReadBack()
+        {
+            Commlink link = new Commlink();
+            link.Response = 4;
+            link.System = 4;
+            link.addProgram(program("Attack", 5, true));
+            link.addProgram(program("Analyze", 2));
+            StringWriter text = new StringWriter();
+            XmlTextWriter writer = new XmlTextWriter(text);
+            persona(link).exportActorToFile(writer, "urn:test");
+            writer.Flush();
+            XmlDocument doc = new XmlDocument();
+            doc.LoadXml(text.ToString());
+
+            Commlink back = PersonaManager.importFromXML(doc.DocumentElement);
+            Assert.Equal(2, back.getNbOfPrograms());
+            MatrixProgram attack = back.findProgram("Angriff");      // the persona's rules look programs up by these names
+            Assert.Equal(new object[] { 5, true }, new object[] { attack.Rank, attack.IsActive });
+            Assert.False(back.findProgram("Analyse").IsActive);
+            Assert.Equal(1, back.getNbOfLoadedPrograms());
+        }
+
+        [Fact]
+        public void PersonaLimitsAndLoadedProgramPenalty()
+        {
+            Commlink link = new Commlink();
+            link.Response = 3;
+            link.System = 5;                                  // System never exceeds Response, it is the processor limit
+            Assert.Equal(new uint[] { 3, 3 }, new[] { link.System, link.ProcessorLimit });
+            List<MatrixProgram> programs = new[] { "Analyze", "Browse", "Edit", "Attack" }.Select(n => program(n, 3)).ToList();
+            programs.ForEach(p => link.addProgram(p));
+            int statsChanged = 0;
+            link.OnStatsChanged += (n, r, s, f, y) => statsChanged++;
+
+            programs[0].IsActive = programs[1].IsActive = true;
+            Assert.Equal(0, link.ResponseModifier);
+            programs[2].IsActive = true;                      // a full processor limit of loaded programs costs a point of Response
+            Assert.Equal(-1, link.ResponseModifier);
+            Assert.Equal(3, statsChanged);                    // each load reaches the persona through the program's change event
+            link.Response = 2;                                // lowers System and so the processor limit
+            programs[3].IsActive = true;
+            Assert.Equal(-2, link.ResponseModifier);
+
+            link.restartNode();                               // a restart unloads everything
+            Assert.Equal(0, link.getNbOfLoadedPrograms());
+        }
+
+        [Fact]
+        public void MatrixDamageIsResistedByLoadedArmorUpToSystem()
+        {
+            HouseRules.setInEffect(HouseRules.Rules.SubtractArmorFromDamage, true);   // armor counts as hits: no dice
+            try
+            {
+                Commlink link = new Commlink();
+                link.Response = 4;
+                link.System = 3;
+                link.ResponseModifier = -4;                   // no dice for the defence either
+                link.FirewallModifier = -1;
+                MatrixProgram armor = program("Armor", 5);
+                link.addProgram(armor);
+                PersonaManager pm = persona(link);
+
+                Assert.Equal(7, pm.takeDamage(5, PersonaManager.DamageType.Matrix, 2, false, false));   // DV 5 + 2 net hits, armor not loaded
+                armor.IsActive = true;
+                pm.P.setDamage(0);
+                Assert.Equal(4, pm.takeDamage(5, PersonaManager.DamageType.Matrix, 2, false, false));   // armor 5 counts only up to System 3
+                Assert.Equal(4, pm.P.getCurrentDamage());
+                Assert.Equal(-1, pm.takeDamage(5, PersonaManager.DamageType.Stun, 2, false, false));    // biofeedback can't hit in AR
+                Assert.Equal(-1, pm.takeDamage(5, PersonaManager.DamageType.Matrix, 0, false, false));  // no hits, no damage
+            }
+            finally
+            {
+                HouseRules.setInEffect(HouseRules.Rules.SubtractArmorFromDamage, false);
+            }
+        }
+
+        static List<Character> generate(int rating, NpcGeneratorData.FocusType focus, int count, params string[] mustHave)
+        {
+            NpcGeneratorData data = new NpcGeneratorData();
+            data.Rating = rating;
+            data.Context = NpcGeneratorData.ContextType.Security;
+            data.Focus = focus;
+            foreach (string name in mustHave)
+                data.AddMustHaveSkill(Skill.AllSkills.First(s => s.Name == name));
+            if (mustHave.Length > 0)
+                data.SkillCount = mustHave.Length - 1;
+            NpcGenerator gen = new NpcGenerator(data);
+            return Enumerable.Range(0, count).Select(i => gen.getNpcFromDataset("NPC " + i)).ToList();
+        }
+
+        static List<Skill> skills(Character c)
+        {
+            return Enumerable.Range(0, c.getNbOfSkills()).Select(i => c.getSkill(i)).ToList();
+        }
+
+        [Fact]
+        public void GeneratorRatingFocusAndSkillCountRules()
+        {
+            Attribute.Type[] types = { Attribute.Type.BOD, Attribute.Type.AGI, Attribute.Type.REA, Attribute.Type.STR,
+                                       Attribute.Type.CHA, Attribute.Type.INT, Attribute.Type.LOG, Attribute.Type.WIL };
+            Func<List<Character>, double> attributes = g => g.Average(c => types.Average(t => c.getAttribute(t).NaturalValue));
+            Func<List<Character>, double> skillDice = g => g.Average(c => skills(c).Sum(s => s.Rank));
+            List<Character> weak = generate(1, NpcGeneratorData.FocusType.Melee, 6);
+            List<Character> elite = generate(6, NpcGeneratorData.FocusType.Melee, 6);
+            Assert.True(attributes(elite) > attributes(weak) + 1);
+            Assert.True(skillDice(elite) > 2 * skillDice(weak));
+
+            // a hacker gets the hacking suite on his commlink, a guard without hacking skill doesn't
+            string exploit = MatrixProgram.translateEnglishProgramToLocale("Exploit");
+            Assert.All(generate(3, NpcGeneratorData.FocusType.Hacker, 3), c => Assert.NotNull(c.getCommlink(0).findProgram(exploit)));
+            Assert.All(weak, c => Assert.Null(c.getCommlink(0).findProgram(exploit)));
+
+            // must-have skills come first, but no more skills than the skill count
+            Character limited = generate(3, NpcGeneratorData.FocusType.Melee, 1, "Dodge", "Perception", "Archery").Single();
+            Assert.Equal(new[] { "Dodge", "Perception" }, skills(limited).Select(s => s.Name).OrderBy(n => n));
+        }
+
+        [Fact]
+        public void RandomGeneratorBoundsAndIndependentInstances()
+        {
+            RandomGenerator a = new RandomGenerator(), b = new RandomGenerator();
+            List<int> fromA = Enumerable.Range(0, 20).Select(i => a.UniformInt(0, 1000000)).ToList();
+            List<int> fromB = Enumerable.Range(0, 20).Select(i => b.UniformInt(0, 1000000)).ToList();
+            Assert.NotEqual(fromA, fromB);
+
+            List<int> dice = Enumerable.Range(0, 600).Select(i => a.UniformInt(1, 7)).ToList();   // upper bound excluded
+            Assert.Equal(Enumerable.Range(1, 6), dice.Distinct().OrderBy(d => d));
+            Assert.All(Enumerable.Range(0, 100).Select(i => a.UniformDeviate(2, 3)), d => Assert.InRange(d, 2.0, 3.0));
+            List<double> normal = Enumerable.Range(0, 4000).Select(i => a.NormalDeviate()).ToList();
+            double mean = normal.Average();
+            Assert.InRange(mean, -0.1, 0.1);
+            Assert.InRange(Math.Sqrt(normal.Average(x => (x - mean) * (x - mean))), 0.9, 1.1);
+        }
+
+        [Fact]
+        public void WizardStepsThroughItsPagesAndGeneratesTheGroup()
+        {
+            if (Form1.getInstance() == null)
+                new Form1();
+            using (NewActorWizard wizard = new NewActorWizard())
+            {
+                Timer timer = new Timer();
+                int ticks = 0;
+                timer.Interval = 50;
+                timer.Tick += delegate
+                {
+                    List<Button> buttons = wizard.Controls.OfType<CristiPotlog.Controls.Wizard>().Single()
+                        .Controls.OfType<Panel>().SelectMany(p => p.Controls.OfType<Button>()).ToList();
+                    Button next = buttons.Single(x => x.Text.Contains("Next")), finish = buttons.Single(x => x.Text.Contains("Finish"));
+                    if (++ticks > 100)
+                        wizard.Close();
+                    else if (next.Enabled)
+                        next.PerformClick();                  // through rating, context, focus, ... to the last page
+                    else if (finish.Enabled)
+                        finish.PerformClick();
+                };
+                timer.Start();
+                DialogResult result = wizard.ShowDialog();
+                timer.Stop();
+
+                Assert.Equal(DialogResult.OK, result);
+                Assert.NotEmpty(wizard.GeneratedCharacters);
+                Assert.All(wizard.GeneratedCharacters, cm => Assert.True(cm.NPC));
+            }
+        }
+    }
+}
