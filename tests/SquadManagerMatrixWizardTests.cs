@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using System.Xml;
 using Squad_Manager;
@@ -35,6 +36,37 @@ namespace Tests
             CharManager cm = new CharManager(new Character("Decker", Character.Race.NORM), true);
             cm.addCommlink(link);
             return cm.getPersona(link);
+        }
+
+        static Form1 mainWindow()
+        {
+            Form1 f = Form1.getInstance();
+            if (f == null || f.IsDisposed)
+                f = new Form1();
+            f.Show();
+            return f;
+        }
+
+        static T privateField<T>(object o, string name)
+        {
+            return (T)o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(o);
+        }
+
+        /// <summary> Runs show() (which opens a modal T) while a timer hands the open T to act once. </summary>
+        static void whileModal<T>(Action show, Action<T> act) where T : Form
+        {
+            Timer timer = new Timer();
+            timer.Interval = 50;
+            timer.Tick += delegate
+            {
+                T dialog = Application.OpenForms.OfType<T>().FirstOrDefault(d => d.Visible);
+                if (dialog == null)
+                    return;
+                timer.Stop();
+                act(dialog);
+            };
+            timer.Start();
+            try { show(); } finally { timer.Stop(); }
         }
 
         [Fact]
@@ -112,6 +144,69 @@ namespace Tests
             {
                 HouseRules.setInEffect(HouseRules.Rules.SubtractArmorFromDamage, false);
             }
+        }
+
+        [Fact]
+        public void ActivatingACommlinkAddsItsPersonaToTheMainWindowAndDeactivatingOrRemovingTakesItOut()
+        {
+            Form1 f = mainWindow();
+            CharManager cm = new CharManager(new Character("Deckerin", Character.Race.ELF), false);
+            Commlink link = new Commlink();
+            cm.addCommlink(link);
+            PersonaManager pm = cm.getPersona(link);
+
+            cm.activateCommlink(link, true);                  // the sheet's commlink list does this on a tick
+            Assert.Contains(pm, f.getAllActors());
+            Assert.NotNull(pm.Box);
+            cm.activateCommlink(link, false);
+            Assert.DoesNotContain(pm, f.getAllActors());
+            cm.activateCommlink(link, true);
+            cm.removeCommlink(link);                          // removing an active commlink takes its persona along
+            Assert.DoesNotContain(pm, f.getAllActors());
+            Assert.Equal(0, cm.C.getNbOfCommlinks());
+        }
+
+        [Fact]
+        public void CommlinkSheetShowsThePersonaOpenedFromItsBox()
+        {
+            mainWindow();
+            Commlink link = new Commlink();
+            link.Name = "Sony Emperor";
+            link.Response = 4;
+            link.System = 3;
+            link.addProgram(program("Attack", 4, true));
+            PersonaManager pm = persona(link);
+            pm.openMainWindow();                              // the persona box's double click and "Kommlink anzeigen"
+            CommlinkSheet sheet = privateField<CommlinkSheet>(pm, "m_sheet");
+            try
+            {
+                Assert.Contains(pm.P.Name, sheet.Text);
+                Assert.Equal("Sony Emperor", privateField<TextBox>(sheet, "textName").Text);
+                Assert.Equal(3, privateField<NumericUpDown>(sheet, "numSystem").Value);
+                CheckedListBox programs = privateField<CheckedListBox>(sheet, "listPrograms");
+                Assert.Equal(new object[] { link.findProgram(0) }, programs.CheckedItems.Cast<object>());
+            }
+            finally
+            {
+                sheet.Close();
+            }
+        }
+
+        [Fact]
+        public void PlayerRestartWithNoHitsTakesTheLongestTime()
+        {
+            Commlink link = new Commlink();
+            link.Response = 3;
+            link.System = 3;
+            link.addProgram(program("Analyze", 3, true));
+            PersonaManager pm = persona(link);
+            pm.NPC = false;                                   // a player rolls himself and enters his hits
+            pm.P.setDamage(2);
+            int cycles = 0;
+            whileModal<AskForTestResult>(() => cycles = pm.restartCommlink(false), d => d.AcceptButton.PerformClick());
+            Assert.Equal(11, cycles);                         // 0 hits counts as 1: 10/1 + 1
+            Assert.Equal(0, link.getNbOfLoadedPrograms());
+            Assert.Equal(0, pm.P.getCurrentDamage());
         }
 
         static List<Character> generate(int rating, NpcGeneratorData.FocusType focus, int count, params string[] mustHave)
@@ -201,6 +296,47 @@ namespace Tests
                 Assert.Equal(DialogResult.OK, result);
                 Assert.NotEmpty(wizard.GeneratedCharacters);
                 Assert.All(wizard.GeneratedCharacters, cm => Assert.True(cm.NPC));
+            }
+        }
+
+        [Fact]
+        public void CancelledWizardAddsNothingButKeepsSkipFirstPage()
+        {
+            Form1 f = mainWindow();
+            int actors = f.getAllActors().Count;
+            bool skip = Options.SkipFirstPageOnNpcGenerator;
+            try
+            {
+                Options.SkipFirstPageOnNpcGenerator = false;
+                whileModal<NewActorWizard>(() => privateField<ToolStripMenuItem>(f, "menuNpcWizard").PerformClick(), w =>
+                {
+                    privateField<CheckBox>(w, "checkSkipFirstPage").Checked = true;
+                    w.Controls.OfType<CristiPotlog.Controls.Wizard>().Single().Controls.OfType<Panel>()
+                        .SelectMany(p => p.Controls.OfType<Button>()).Single(b => b.Text == "Cancel").PerformClick();
+                });
+                Assert.Equal(actors, f.getAllActors().Count);
+                Assert.True(Options.SkipFirstPageOnNpcGenerator);
+            }
+            finally
+            {
+                Options.SkipFirstPageOnNpcGenerator = skip;
+            }
+        }
+
+        [Fact]
+        public void MoreMustHaveSkillsThanTheSkillCountGiveTheWarning()
+        {
+            using (NewActorWizard wizard = new NewActorWizard())
+            {
+                int allowed = privateField<NpcGeneratorData>(wizard, "dataset").SkillCount;
+                ComboBox combo = privateField<ComboBox>(wizard, "comboSkillAddMustHave");
+                Label count = privateField<Label>(wizard, "labelSkillsMustHaveCount");
+                ErrorProvider warning = privateField<ErrorProvider>(wizard, "warningProvider");
+                for (int i = 0; i < allowed; i++)
+                    combo.SelectedIndex = i;
+                Assert.Equal("", warning.GetError(count));
+                combo.SelectedIndex = allowed;
+                Assert.NotEmpty(warning.GetError(count));                  // the code's own warning
             }
         }
     }

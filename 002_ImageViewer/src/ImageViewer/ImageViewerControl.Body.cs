@@ -196,6 +196,8 @@ namespace ImageViewer
 		public void repaintMarker(Marker m)
 		{
 			raise_OnContentChange(getMarkerRegion(m));
+			if (Array.IndexOf(m_positionMarker, m) >= 0)
+				raise_OnMarkerAdded(m);  // announced again in full: the players see its new name, colour or picture
 		}
 
 		/// <summary>selects the marker from outside (the caller already knows, so its MarkerData is not told)</summary>

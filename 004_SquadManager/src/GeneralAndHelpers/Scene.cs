@@ -598,6 +598,26 @@ namespace Squad_Manager.General
             m_notesEditor = null;
         }
 
+        /// <summary> The hidden parts of the fog of war as read from the file (null if the file holds none). </summary>
+        private List<Rectangle> m_fogRuns;
+
+        /// <summary> Hides the parts of the loaded floorplan's fog of war that were hidden when the scene was saved. </summary>
+        public void restoreFogOfWar(Selection fogOfWar)
+        {
+            if (m_fogRuns == null || fogOfWar == null)
+                return;
+            using (Bitmap mask = new Bitmap(fogOfWar.MaskMarker.Width, fogOfWar.MaskMarker.Height))
+            {
+                using (Graphics g = Graphics.FromImage(mask))
+                {
+                    g.Clear(Color.White);
+                    foreach (Rectangle r in m_fogRuns)
+                        g.FillRectangle(Brushes.Black, r);
+                }
+                fogOfWar.setMask(mask);
+            }
+        }
+
         private string m_errors = "";
         public string LastErrors { get { return m_errors; } }
 
@@ -642,9 +662,9 @@ namespace Squad_Manager.General
                     {
                         m_floorplan = sub.InnerText;
 
-                        if (!File.Exists(m_floorplan) && File.Exists(dirname + m_floorplan))
+                        if (!Path.IsPathRooted(m_floorplan) && File.Exists(dirname + m_floorplan))
                             m_floorplan = dirname + m_floorplan;
-                        if (!File.Exists(m_floorplan) && File.Exists(Options.getDefaultDirectory(Options.DefaultDirectory.BLUEPRINTS) + Path.DirectorySeparatorChar + m_floorplan))
+                        if (!Path.IsPathRooted(m_floorplan) && File.Exists(Options.getDefaultDirectory(Options.DefaultDirectory.BLUEPRINTS) + Path.DirectorySeparatorChar + m_floorplan))
                             m_floorplan = Options.getDefaultDirectory(Options.DefaultDirectory.BLUEPRINTS) + Path.DirectorySeparatorChar + m_floorplan;
 
                         if (!File.Exists(m_floorplan))
@@ -655,14 +675,22 @@ namespace Squad_Manager.General
                             m_floorplan = System.IO.Path.GetFileName(m_floorplan); //Remove the path for Notepad-Edit
                         }
                     }
+                    else if (sub.Name == "FogOfWar")
+                    {
+                        m_fogRuns = new List<Rectangle>();
+                        foreach (XmlNode run in sub.ChildNodes)
+                            if (run.Name == "Run")
+                                m_fogRuns.Add(new Rectangle(Convert.ToInt32(run.Attributes["col"].Value),
+                                    Convert.ToInt32(run.Attributes["row"].Value), Convert.ToInt32(run.Attributes["length"].Value), 1));
+                    }
                     else if (sub.Name == "Character")
                     {
                         XmlNode sub2 = sub.FirstChild;
                         string filename = sub2.InnerText;
 
-                        if (!File.Exists(filename) && File.Exists(dirname + filename))
+                        if (!Path.IsPathRooted(filename) && File.Exists(dirname + filename))
                             filename = dirname + filename;
-                        if (!File.Exists(filename) && File.Exists(Options.getDefaultDirectory(Options.DefaultDirectory.CHARACTERS) + Path.DirectorySeparatorChar + filename))
+                        if (!Path.IsPathRooted(filename) && File.Exists(Options.getDefaultDirectory(Options.DefaultDirectory.CHARACTERS) + Path.DirectorySeparatorChar + filename))
                             filename = Options.getDefaultDirectory(Options.DefaultDirectory.CHARACTERS) + Path.DirectorySeparatorChar + filename;
 
                         bool isNPC = Options.characterIsNPC(filename);

@@ -637,11 +637,10 @@ namespace UmbraImageLib
 					//line has ended
                     try
                     {
-                        RLERun lastrun = runs[runs.Length - 1];
-                        if (lastrun.endingCell < width - 1 && x < width - 1)
+                        if (y >= 0 && x < width - 1)
                         {
                             RLERun newrun = new RLERun();
-                            newrun.row = lastrun.row;
+                            newrun.row = y;
                             newrun.startingCell = x + 1; // -1 => 0
                             newrun.endingCell = width - 1; // Line end
                             Array.Resize(ref runs, runs.Length + 1);
@@ -687,11 +686,10 @@ namespace UmbraImageLib
                 //LAST RUN - must check if row is not complete
                 try
                 {
-                    RLERun lastrun = runs[runs.Length - 1];
-                    if (lastrun.endingCell < width - 1 && x < width - 1)
+                    if (y >= 0 && x < width - 1)
                     {
                         RLERun newrun = new RLERun();
-                        newrun.row = lastrun.row;
+                        newrun.row = y;
                         newrun.startingCell = x + 1; // -1 => 0
                         newrun.endingCell = width - 1; // Line end
                         Array.Resize(ref runs, runs.Length + 1);

@@ -43,6 +43,10 @@ namespace Squad_Manager.UI
                 {
                     if (!known.Contains(s.Name))
                         comboSkill.Items.Add(s);
+                    if (s.isGroup())
+                        foreach (Skill g in s.Group)
+                            if (!known.Contains(g.Name))
+                                comboSkill.Items.Add(g);   // a skill of a group can be learned alone
                 }
             }
             numRank.Value = 1;

@@ -1580,7 +1580,7 @@ namespace Squad_Manager.UI {
                 return;
             }
 
-            m_char.C.getPortrait().Save(export.FileName);
+            m_char.C.getPortrait().Save(export.FileName, System.Drawing.Imaging.ImageFormat.Png);
         }
 
         private void bildLöschenToolStripMenuItem_Click(object sender, EventArgs e) {
@@ -2259,9 +2259,9 @@ namespace Squad_Manager.UI {
             #endregion
 
             #region Wahrnehmungsskill
-            var wahrn = m_char.C.searchSkill("Wahrnehmung");
+            var wahrn = m_char.C.searchSkill(Skill.translateEnglishSkillToLocale("Perception"));
             if (wahrn == null) {
-                wahrn = new Skill( "Wahrnehmung",
+                wahrn = new Skill( Skill.translateEnglishSkillToLocale("Perception"),
                                     m_char.C.getAttribute( Attribute.Type.INT ), 1,
                                     null);
                 m_char.C.addSkill(wahrn);
@@ -2270,11 +2270,11 @@ namespace Squad_Manager.UI {
             #endregion
 
             #region NSCs mit Schlägereientalent
-            var unfaire = m_char.C.searchSkill("Waffenloser Kampf");
+            var unfaire = m_char.C.searchSkill(Skill.translateEnglishSkillToLocale("Unarmed Combat"));
             temp = m_char.C.getAttributeValue(Attribute.Type.AGI);
             if (temp >= 4) {
                 if (unfaire == null) {
-                    unfaire = new Skill( "Waffenloser Kampf",
+                    unfaire = new Skill( Skill.translateEnglishSkillToLocale("Unarmed Combat"),
                         m_char.C.getAttribute( Attribute.Type.AGI ), 1,
                         null);
                     m_char.C.addSkill(unfaire);

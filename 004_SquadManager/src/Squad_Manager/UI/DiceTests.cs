@@ -1034,9 +1034,10 @@ namespace Squad_Manager.UI {
 				return;
 			}
 			TestResult rslt = DicePool.rollExtendedTest(attribute, skill, edge, target, rush, mod);
+			if(rslt.hitsPerInterval == null) { rslt.hitsPerInterval = new int[0]; }	// no dice in the pool: nothing was rolled
 			List<String> strRslt = new List<string>();
 			strRslt.Add(String.Format(Messages._0_1_2_3_4_ExtendedTest, attribute, skill, target, time, sTime));
-			int t = rslt.numberOfIntervalsNeeded * time;
+			int t = rslt.hitsPerInterval.Length * time;	// the dice pool already halves numberOfIntervalsNeeded when rushing
 			if(rush) {
 				t =(int) Math.Ceiling((float)t/2f);
 			}

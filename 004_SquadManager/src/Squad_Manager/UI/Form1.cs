@@ -360,6 +360,13 @@ namespace Squad_Manager.UI
                 return false;
             }
             imageViewer.Image = bmp;
+            Selection fog = imageViewer.FogOfWar;
+            fog.OnSelectionRectAdded += delegate { m_scene.touch(); };
+            fog.OnSelectionRectRemoved += delegate { m_scene.touch(); };
+            fog.OnSelectionEllAdded += delegate { m_scene.touch(); };
+            fog.OnSelectionEllRemoved += delegate { m_scene.touch(); };
+            fog.OnSelectionPolyAdded += delegate { m_scene.touch(); };
+            fog.OnSelectionPolyRemoved += delegate { m_scene.touch(); };
             if (Options.blueprintHasMetadata(filename))
                 imageViewer.CalibrationData = Options.blueprintGetCalibration(filename);
             m_scene.Floorplan = filename;
@@ -447,6 +454,7 @@ namespace Squad_Manager.UI
             foreach (ActorManager am in getAllActors())
                 removeActor(am);
             imageViewer.clearAllPositionMarkers();
+            imageViewer.Image = null;
         }
 
         private void menuNewScene_Click(object sender, EventArgs e)
@@ -480,6 +488,7 @@ namespace Squad_Manager.UI
             setScene(scene);
             if (!string.IsNullOrEmpty(scene.Floorplan) && File.Exists(scene.Floorplan))
                 loadFloorplan(scene.Floorplan);
+            scene.restoreFogOfWar(imageViewer.FogOfWar);
             foreach (ActorManager am in new List<ActorManager>(scene.actorGetAll()))
                 addActor(am);
             if (scene.LastErrors.Length > 0)

@@ -655,7 +655,7 @@ namespace Squad_Manager.Actors
 				rank = (int)P.BaseCommlink.System;
 			}
 
-			Skill s_hacking = P.BaseCharacter.C.searchSkill("Matrixkampf");
+			Skill s_hacking = P.BaseCharacter.C.searchSkill(Skill.translateEnglishSkillToLocale("Cybercombat"));
 			if (s_hacking == null)
 			{
 				s_hacking = new Skill("Matrixkampf", P.BaseCharacter.C.getAttribute(Attribute.Type.LOG), 0, null);

@@ -747,19 +747,19 @@ namespace Squad_Manager.Equipment {
             string r = "";
             switch (this.Type) {
                 case Weapon.WeaponType.Blade:
-                    r = "Klingenwaffen";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Blades");
                     break;
 
                 case Weapon.WeaponType.Clubs:
-                    r = "Knüppel";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Clubs");
                     break;
 
                 case Weapon.WeaponType.ExoticMeleeWeapon:
-                    r = "Exotische Nahkampfwaffe";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Exotic Melee Weapon");
                     break;
 
                 case Weapon.WeaponType.Unarmed:
-                    r = "Waffenloser Kampf";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Unarmed Combat");
                     break;
 
                 case Weapon.WeaponType.Bow:
@@ -767,38 +767,38 @@ namespace Squad_Manager.Equipment {
                 case Weapon.WeaponType.MediumCrossbow:
                 case Weapon.WeaponType.HeavyCrossbow:
                 case Weapon.WeaponType.PistolCrossbow: 
-                    r = "Projektilwaffen";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Archery");
                     break;
 
                 case Weapon.WeaponType.Throwing:
                 case Weapon.WeaponType.Shuriken:
                 case Weapon.WeaponType.ThrownGrenade:
                 case Weapon.WeaponType.AerodynamicGrenade:
-                    r = "Wurfwaffen";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Throwing Weapons");
                     break;
 
                 case Weapon.WeaponType.Taser:
                 case Weapon.WeaponType.HoldOut:
                 case Weapon.WeaponType.LightPistol:
                 case Weapon.WeaponType.HeavyPistol:
-                    r = "Pistolen";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Pistols");
                     break;
 
                 case Weapon.WeaponType.MachinePistol:
                 case Weapon.WeaponType.SubmachineGun:
                 case Weapon.WeaponType.AssaultRifle:
-                    r = "Schnellfeuerwaffen";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Automatics");
                     break;
 
                 case Weapon.WeaponType.SportRifle:
                 case Weapon.WeaponType.SniperRifle:
                 case Weapon.WeaponType.Shotgun:
                 case Weapon.WeaponType.ShotgunFlechette:
-                    r = "Gewehre";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Longarms");
                     break;
 
                 case Weapon.WeaponType.ExoticRangedWeapon:
-                    r = "Exotische Fernkampfwaffe";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Exotic Ranged Weapon");
                     break;
 
                 case Weapon.WeaponType.LightMachineGun:
@@ -809,7 +809,7 @@ namespace Squad_Manager.Equipment {
                 case Weapon.WeaponType.MissileLauncher:
                 case Weapon.WeaponType.Mortar:
                 case Weapon.WeaponType.Ballista:
-                    r = "Schwere Waffen";
+                    r = Squad_Manager.Actors.Skill.translateEnglishSkillToLocale("Heavy Weapons");
                     break;
             }
             return r;

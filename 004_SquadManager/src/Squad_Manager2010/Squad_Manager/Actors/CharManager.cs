@@ -946,12 +946,12 @@ namespace Squad_Manager.Actors
                         int limit       = 0;
                         string skillName = "";
 
-                        Skill evadeSkill = C.searchSkill("Ausweichen");
-                        Skill dodgeSkill = C.searchSkill("Akrobatik");
+                        Skill evadeSkill = C.searchSkill(Skill.translateEnglishSkillToLocale("Dodge"));
+                        Skill dodgeSkill = C.searchSkill(Skill.translateEnglishSkillToLocale("Gymnastics"));
                         if (type == Weapon.DamageType.Blunt)
                         {
                             // Kann sich aktiv wehren
-                            Skill hthSkill  = C.searchSkill("Waffenloser Kampf");
+                            Skill hthSkill  = C.searchSkill(Skill.translateEnglishSkillToLocale("Unarmed Combat"));
                             Skill rangeSkill = null;
                             if ((C.activeWeapon != null) && (C.activeWeapon.Damage == Weapon.DamageType.Blunt))
                             {
@@ -1421,8 +1421,8 @@ namespace Squad_Manager.Actors
             if ( m_commlinks.ContainsKey(c) )
             {
                 m_commlinks[c].closeAll();
-                m_commlinks.Remove(c);
                 this.activateCommlink(c, false);
+                m_commlinks.Remove(c);
                 m_char.removeCommlink(c);
             }
         }
