@@ -189,6 +189,8 @@ namespace Tests
         [Fact]
         public void StatusWindowListsAndKicksPlayersAndRestartsWithNewPasswordAndPort()
         {
+            // the public-address look-ups go to a closed port on this machine, never outside
+            System.Net.WebRequest.DefaultWebProxy = new System.Net.WebProxy("http://127.0.0.1:9");
             noDialogs(() =>
             {
                 int port;
