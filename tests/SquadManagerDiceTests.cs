@@ -24,6 +24,7 @@ namespace Tests
 
         static readonly System.Resources.ResourceManager s_messages = new System.Resources.ResourceManager("Squad_Manager.UI.Messages", typeof(Form1).Assembly);
         static string M(string name) { return s_messages.GetString(name); }
+        static readonly string Pistols = Skill.translateEnglishSkillToLocale("Pistols");
 
         static Form1 start()
         {
@@ -108,7 +109,7 @@ namespace Tests
                 c.getAttribute(v.Key).setAugmentedValue(v.Value);
             }
             c.setEdge(3);
-            c.addSkill(new Skill("Pistolen", c.getAttribute(Attribute.Type.AGI), 4));
+            c.addSkill(new Skill(Pistols, c.getAttribute(Attribute.Type.AGI), 4));
             CharManager m = new CharManager(c, npc);
             f.addActor(m);
             return m;
@@ -217,7 +218,7 @@ namespace Tests
                 ActorManagerMenuHelper h = menu(anna);
                 ToolStripMenuItem probe = field<ToolStripMenuItem>(h, "probeAblegenToolStripMenuItem");
                 call(h, "probeAblegenToolStripMenuItem_DropDownOpening", probe, EventArgs.Empty);
-                var expected = new Dictionary<string, int[]> { { "Pistolen", new[] { 5, 4 } }, { "probeSubErinnerung", new[] { 5, 4 } },
+                var expected = new Dictionary<string, int[]> { { Pistols, new[] { 5, 4 } }, { "probeSubErinnerung", new[] { 5, 4 } },
                     { "probeSubHeben", new[] { 3, 2 } }, { "probeSubMenschenkenntnis", new[] { 6, 1 } }, { "probeSubSelbstbeherrschung", new[] { 4, 1 } } };
                 DiceTests dt = null;
                 try
@@ -259,7 +260,7 @@ namespace Tests
                     dt.Close();                                           // the skill test from the character sheet
                     anna.showCharacterSheet();
                     CharacterSheet sheet = field<CharacterSheet>(anna, "m_sheet");
-                    field<ListView>(sheet, "listSkills").Items.Cast<ListViewItem>().Single(i => ((Skill)i.Tag).getName() == "Pistolen").Selected = true;
+                    field<ListView>(sheet, "listSkills").Items.Cast<ListViewItem>().Single(i => ((Skill)i.Tag).getName() == Pistols).Selected = true;
                     call(sheet, "probeAblegenToolStripMenuItem_Click", null, EventArgs.Empty);
                     dt = f.getOpenedDiceTestWindow();
                     Assert.Equal(new[] { 5, 4 }, new[] { (int)field<NumericUpDown>(dt, "numSucAttr").Value, (int)field<NumericUpDown>(dt, "numSucSkill").Value });
@@ -283,14 +284,17 @@ namespace Tests
                 anna.OnActorGlitched += (am, critical, hint) => glitches.Add(hint + (critical ? " critical" : ""));
                 var asked = new List<string>();
                 var hits = new Queue<int>(new[] { 4, 1, 2 });             // attack, dodge, damage resistance
+                string pool = null;
                 List<string> opened = attack(anna, bruno, d =>
                 {
                     if (d is AskForDistance) { answer(d, Weapon.Range.SHORT); return; }
                     asked.Add(field<Label>(d, "labelCharName").Text);
+                    if (asked.Count == 1) pool = field<Label>(d, "labelTest").Text;
                     answer(d, hits.Dequeue(), asked.Count == 1);
                 });
                 Assert.Equal(new[] { "AskForDistance", "AskForTestResult", "AskForTestResult", "AskForTestResult" }, opened.Take(4));
                 Assert.Equal(new[] { "Anna", "Bruno", "Bruno" }, asked);
+                Assert.EndsWith(Pistols + " (4) +0\r\n= 9 Würfel", pool);      // the weapon's skill: AGI 5 + Pistols 4
                 Assert.Equal(5 + (4 - 1) - 2, bruno.C.getCurrentDamage(false)); // DV + net hits - resistance
                 Assert.Equal(String.Format(M("AttackFragment_0_attacked_1_with_2_") + M("AttackFragment_AndInflicted_3_PointsOfDamage"), "Anna", "Bruno", "Predator", 6), status(f));
                 Assert.Equal(new[] { "attack" }, glitches);

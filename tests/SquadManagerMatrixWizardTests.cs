@@ -209,6 +209,33 @@ namespace Tests
             Assert.Equal(0, pm.P.getCurrentDamage());
         }
 
+        [Fact]
+        public void PlayerMatrixAttackRollsTheProgramWithCybercombat()
+        {
+            Commlink link = new Commlink();
+            link.Response = 4;
+            link.System = 4;
+            link.addProgram(program("Attack", 3, true));
+            PersonaManager pm = persona(link), target = persona(new Commlink());
+            pm.NPC = false;
+            string cybercombat = Skill.translateEnglishSkillToLocale("Cybercombat");
+            pm.P.BaseCharacter.C.addSkill(new Skill(cybercombat, pm.P.BaseCharacter.C.getAttribute(Attribute.Type.LOG), 5));
+            string test = null;
+            Timer result = new Timer { Interval = 50 };          // closes the MessageBox with the attack's result
+            result.Tick += delegate { foreach (Form d in Application.OpenForms.Cast<Form>().Where(x => x.Modal && !(x is AskForTestResult)).ToList()) d.Close(); };
+            result.Start();
+            try
+            {
+                whileModal<AskForTestResult>(() => pm.completeAttackOtherPersona(target), d =>
+                {
+                    test = privateField<Label>(d, "labelTest").Text;
+                    d.AcceptButton.PerformClick();
+                });
+            }
+            finally { result.Stop(); }
+            Assert.StartsWith(link.findProgram(0).Name + " (3) + " + cybercombat + " (5)", test);
+        }
+
         static List<Character> generate(int rating, NpcGeneratorData.FocusType focus, int count, params string[] mustHave)
         {
             NpcGeneratorData data = new NpcGeneratorData();

@@ -181,5 +181,37 @@ namespace Tests
                 Assert.Contains("Anna: Schaden", ui.Controls[0].Text);
             }
         }
+
+        private class Listener : ISquadManagerPlugin
+        {
+            public bool Throws;
+            public List<string> Heard = new List<string>();
+            public string GetLocalizedName(System.Globalization.CultureInfo culture) { return "Listener"; }
+            public UserControl GetUI() { return null; }
+            public void ReceiveCallbackInterface(ISquadManagerPluginCallback cb) { }
+            public bool EventDamageSuffered(ISquadManagerCharacterInterface actor) { return false; }
+            public bool EventGlitchHappened(ISquadManagerCharacterInterface actor, bool critical, string context)
+            {
+                if (Throws) throw new InvalidOperationException("kaputt");
+                Heard.Add(actor.Name + " " + context);
+                return false;
+            }
+        }
+
+        [Fact]
+        public void APlugInThatThrowsIsReportedAndTheOthersStillHearTheEvent()
+        {
+            using (Form1 form = new Form1())
+            {
+                CharManager anna = new CharManager(new Character("Anna", Character.Race.NORM));
+                PluginHost host = new PluginHost();
+                Listener listener = new Listener();
+                host.Plugins.AddRange(new[] { new Listener { Throws = true }, listener });
+                host.addActor(anna);
+                anna.InvokeOnActorGlitched(false, "Test");
+                Assert.Equal(new[] { "Anna Test" }, listener.Heard);
+                Assert.Contains("Plug-in Listener: kaputt", ((ToolStripStatusLabel)typeof(Form1).GetField("statusLabel", Private).GetValue(form)).Text);
+            }
+        }
     }
 }
