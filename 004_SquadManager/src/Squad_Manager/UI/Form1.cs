@@ -83,8 +83,6 @@ namespace Squad_Manager.UI
 
         public static CultureInfo getUICulture() { return s_uiCulture; }
 
-        public static void statusReport() { statusReport(""); }
-
         public static void statusReport(string message)
         {
             Form1 f = s_instance;
