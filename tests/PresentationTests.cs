@@ -16,6 +16,7 @@ using Squad_Manager.Technical;
 using Squad_Manager.UI;
 using SquadManagerRemoteViewer;
 using Xunit;
+using static Tests.SquadManagerStart;
 
 namespace Tests
 {
@@ -25,8 +26,6 @@ namespace Tests
     {
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic;
         static readonly string s_dir = Path.Combine(Path.GetTempPath(), "sm-present-" + Guid.NewGuid().ToString("N"));
-
-        static T field<T>(object o, string name) { return (T)o.GetType().GetField(name, Any).GetValue(o); }
 
         static void call(object o, string method, params object[] args) { o.GetType().GetMethod(method, Any).Invoke(o, args); }
 
@@ -67,14 +66,7 @@ namespace Tests
         /// <summary> Form1 as Main starts it with a 200x100 floorplan, a revealed area and a marker, presenting from the menu on a free port. </summary>
         static Form1 present(string password, out int port)
         {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(s_dir, "cfg"));
-            Environment.SetEnvironmentVariable("APPDATA", Path.Combine(s_dir, "cfg"));
-            typeof(Options).GetField("initialized", Any).SetValue(null, false);
-            typeof(Options).GetField("readOnly", Any).SetValue(null, false);
-            Options.initialize();
-            Form1 f = new Form1(new string[0]);
-            f.Show();
-            Application.DoEvents();
+            Form1 f = startForm1(Path.Combine(s_dir, "cfg"));
             string plan = Path.Combine(s_dir, "plan.png");
             using (Bitmap b = new Bitmap(200, 100))
                 b.Save(plan);

@@ -11,6 +11,7 @@ using Squad_Manager.Actors;
 using Squad_Manager.Equipment;
 using Squad_Manager.UI;
 using Xunit;
+using static Tests.SquadManagerStart;
 using Attribute = Squad_Manager.Actors.Attribute;
 
 namespace Tests
@@ -26,29 +27,7 @@ namespace Tests
         static string M(string name) { return s_messages.GetString(name); }
         static readonly string Pistols = Skill.translateEnglishSkillToLocale("Pistols");
 
-        static Form1 start()
-        {
-            string appData = Path.Combine(s_dir, "appdata");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
-            Environment.SetEnvironmentVariable("APPDATA", appData);
-            typeof(Options).GetField("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            typeof(Options).GetField("readOnly", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            Options.initialize();
-            Form1 f = new Form1(new string[0]);
-            f.Show();
-            Application.DoEvents();
-            return f;
-        }
-
-        static T field<T>(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo fi = t.GetField(name, Any);
-                if (fi != null) return (T)fi.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
+        static Form1 start() { return startForm1(Path.Combine(s_dir, "appdata")); }
 
         static void call(object o, string method, params object[] args)
         {

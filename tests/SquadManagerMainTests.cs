@@ -11,6 +11,7 @@ using Squad_Manager.General;
 using Squad_Manager.Technical;
 using Squad_Manager.UI;
 using Xunit;
+using static Tests.SquadManagerStart;
 using Attribute = Squad_Manager.Actors.Attribute;
 
 namespace Tests
@@ -23,34 +24,11 @@ namespace Tests
 
         static readonly string s_dir = Path.Combine(Path.GetTempPath(), "sm-main-" + Guid.NewGuid().ToString("N"));
 
-        /// <summary> Options.initialize() as on a (re)start, with the application-data folder in a temp dir. </summary>
-        static string startOptions(string appData)
-        {
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
-            Environment.SetEnvironmentVariable("APPDATA", appData);
-            typeof(Options).GetField("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            typeof(Options).GetField("readOnly", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            Options.initialize();
-            return Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), "SquadManagerOptions.xml");
-        }
-
-        static Form1 start()
-        {
-            startOptions(Path.Combine(s_dir, "appdata"));
-            Form1 f = new Form1(new string[0]);
-            f.Show();
-            Application.DoEvents();
-            return f;
-        }
+        static Form1 start() { return startForm1(Path.Combine(s_dir, "appdata")); }
 
         static void click(Form1 f, string menuItem)
         {
             ((ToolStripMenuItem)typeof(Form1).GetField(menuItem, Private).GetValue(f)).PerformClick();
-        }
-
-        static T field<T>(object o, string name)
-        {
-            return (T)o.GetType().GetField(name, Private).GetValue(o);
         }
 
         static CharManager character(string name, bool npc, int rea, int intu)

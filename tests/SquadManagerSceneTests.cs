@@ -12,6 +12,7 @@ using Squad_Manager.Actors;
 using Squad_Manager.General;
 using Squad_Manager.UI;
 using Xunit;
+using static Tests.SquadManagerStart;
 
 namespace Tests
 {
@@ -27,11 +28,7 @@ namespace Tests
         static Form1 start(string dir)
         {
             Directory.CreateDirectory(dir);
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", Path.Combine(s_dir, "appdata"));
-            Environment.SetEnvironmentVariable("APPDATA", Path.Combine(s_dir, "appdata"));
-            typeof(Options).GetField("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            typeof(Options).GetField("readOnly", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            Options.initialize();
+            startOptions(Path.Combine(s_dir, "appdata"));
             Options.changeDefaultDirectory(Options.DefaultDirectory.CHARACTERS, dir);
             Form1 f = new Form1(new string[0]);
             f.Show();
@@ -43,8 +40,6 @@ namespace Tests
         {
             ((ToolStripMenuItem)typeof(Form1).GetField(menuItem, Private).GetValue(f)).PerformClick();
         }
-
-        static T field<T>(object o, string name) { return (T)o.GetType().GetField(name, Private).GetValue(o); }
 
         static string floorplan(string dir)
         {

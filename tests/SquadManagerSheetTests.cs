@@ -10,6 +10,7 @@ using Squad_Manager.Equipment;
 using Squad_Manager.General;
 using Squad_Manager.UI;
 using Xunit;
+using static Tests.SquadManagerStart;
 using Attribute = Squad_Manager.Actors.Attribute;
 
 namespace Tests
@@ -185,28 +186,7 @@ namespace Tests
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
         static readonly string s_dir = Path.Combine(Path.GetTempPath(), "sm-sheet-" + Guid.NewGuid().ToString("N"));
 
-        static Form1 start()
-        {
-            string appData = Path.Combine(s_dir, "appdata");
-            Environment.SetEnvironmentVariable("XDG_CONFIG_HOME", appData);
-            Environment.SetEnvironmentVariable("APPDATA", appData);
-            typeof(Options).GetField("initialized", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, false);
-            Options.initialize();
-            Form1 f = new Form1(new string[0]);
-            f.Show();
-            Application.DoEvents();
-            return f;
-        }
-
-        static T field<T>(object o, string name)
-        {
-            for (Type t = o.GetType(); t != null; t = t.BaseType)
-            {
-                FieldInfo fi = t.GetField(name, Any | BindingFlags.DeclaredOnly);
-                if (fi != null) return (T)fi.GetValue(o);
-            }
-            throw new MissingFieldException(name);
-        }
+        static Form1 start() { return startForm1(Path.Combine(s_dir, "appdata")); }
 
         static object call(object o, string name, params object[] args)
         {
