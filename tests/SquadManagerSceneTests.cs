@@ -93,7 +93,7 @@ namespace Tests
                 Assert.Equal("Squad Manager *", f.Text);
 
                 string file = Path.Combine(dir, "lager.srscene");
-                f.getScene().saveToFile(file);                                 // what "Szene speichern unter..." does after its dialog
+                field<Scene>(f, "m_scene").saveToFile(file);                   // what "Szene speichern unter..." does after its dialog
                 Assert.Equal("Squad Manager - lager", f.Text);
                 f.getMasterLayout().FogOfWar.addRect(new Rectangle(0, 0, 100, 50));   // revealing the map changes the scene
                 Assert.Equal("Squad Manager - lager *", f.Text);
@@ -104,8 +104,9 @@ namespace Tests
                 Assert.Empty(f.getAllActors());
                 Assert.Null(f.getMasterLayout().Image);
                 Assert.True(f.openScene(file));
+                Assert.Equal(MouseState.NOTHING, field<MouseState>(f.getMasterLayout(), "m_mouseState"));   // no restored marker on the pointer
 
-                Assert.Equal(plan, f.getScene().Floorplan);
+                Assert.Equal(plan, field<Scene>(f, "m_scene").Floorplan);
                 Assert.Equal(new Size(200, 100), f.getMasterLayout().Image.Size);
                 CharManager again = f.getAllActors().Single().isCharManager();
                 Assert.Equal(new[] { 2, 3 }, new[] { again.C.getCurrentDamage(true), again.C.getCurrentDamage(false) });
@@ -145,7 +146,7 @@ namespace Tests
                 CharManager cm = f.getAllActors().Single().isCharManager();
                 Assert.Equal(name, cm.C.Name);
                 Assert.Equal(4, cm.C.getCurrentDamage(false));
-                Assert.Null(f.getScene().SavedFilename);                       // "Szene speichern" asks for a name
+                Assert.Null(field<Scene>(f, "m_scene").SavedFilename);         // "Szene speichern" asks for a name
                 Assert.Equal("Squad Manager", f.Text);
             }
         }
@@ -174,15 +175,15 @@ namespace Tests
                     field<Button>(d, "buttonAdd").PerformClick();
                     field<Button>(d, "buttonOK").PerformClick();
                 }, () => click(f, "menuSceneActions"));
-                Assert.Equal(script, f.getScene().externalActionGetCommand(0));
+                Assert.Equal(script, field<Scene>(f, "m_scene").externalActionGetCommand(0));
 
                 string file = Path.Combine(dir, "notes.srscene");
-                f.getScene().saveToFile(file);
+                field<Scene>(f, "m_scene").saveToFile(file);
                 Assert.False(File.Exists(ran));                               // actions run on opening only
                 click(f, "menuNewScene");
                 Assert.True(f.openScene(file));
-                Assert.Equal("Lagerhalle", f.getScene().Name);
-                Assert.Equal("Wachen um 22 Uhr", f.getScene().Notes);
+                Assert.Equal("Lagerhalle", field<Scene>(f, "m_scene").Name);
+                Assert.Equal("Wachen um 22 Uhr", field<Scene>(f, "m_scene").Notes);
                 for (int i = 0; i < 100 && !File.Exists(ran); i++)
                     Thread.Sleep(50);
                 Assert.True(File.Exists(ran));
@@ -197,7 +198,7 @@ namespace Tests
             {
                 click(f, "menuNewScene");
                 CharManager anna = hero(f, Path.Combine(dir, "anna.xml"));
-                Scene current = f.getScene();
+                Scene current = field<Scene>(f, "m_scene");
                 string text = Path.Combine(dir, "text.srscene"), wrong = Path.Combine(dir, "wrong.srscene");
                 File.WriteAllText(text, "keine Szene");
                 File.WriteAllText(wrong, "<SRSquadManager xmlns=\"http://www.squadtool.example/sr/squad_manager\"><Scene><Bogus/></Scene></SRSquadManager>");
@@ -207,7 +208,7 @@ namespace Tests
                     List<Form> shown = answering(d => d.Close(), () => opened = f.openScene(file));
                     Assert.False(opened);
                     Assert.Single(shown);                                     // the code's own error message
-                    Assert.Same(current, f.getScene());
+                    Assert.Same(current, field<Scene>(f, "m_scene"));
                     Assert.Same(anna, f.getAllActors().Single());
                 }
             }
@@ -226,7 +227,7 @@ namespace Tests
                 f.loadFloorplan(plan);
                 hero(f, Path.Combine(dir, "hero.xml"));
                 string file = Path.Combine(dir, "rel.srscene");
-                f.getScene().saveToFile(file);
+                field<Scene>(f, "m_scene").saveToFile(file);
                 string xml = File.ReadAllText(file);
                 Assert.Contains(">plan.png</", xml);                          // stored relative to the scene's folder
                 Assert.Contains(">hero.xml</", xml);
@@ -237,8 +238,8 @@ namespace Tests
                     click(f, "menuNewScene");
                     List<Form> shown = answering(d => d.Close(), () => Assert.True(f.openScene(file)));
                     Assert.Single(shown);                                     // LastErrors shown
-                    Assert.Contains("gone.xml", f.getScene().LastErrors);
-                    Assert.Equal(plan, f.getScene().Floorplan);
+                    Assert.Contains("gone.xml", field<Scene>(f, "m_scene").LastErrors);
+                    Assert.Equal(plan, field<Scene>(f, "m_scene").Floorplan);
                     Assert.Equal(Path.Combine(dir, "hero.xml"), f.getAllActors().Single().FilenameFull);
                 }
                 finally { Environment.CurrentDirectory = cwd; }

@@ -112,8 +112,6 @@ namespace Squad_Manager.UI
 
         public ActorManager getSelectedActor() { return m_selected; }
 
-        public Scene getScene() { return m_scene; }
-
         public void addActor(ActorManager actor)
         {
             if (actor == null || actor.A == null || m_actors.Contains(actor))
@@ -304,6 +302,7 @@ namespace Squad_Manager.UI
                         }
                     }
                 }
+                imageViewer.cleanUp();
                 imageViewer.Invalidate();
             }
         }
@@ -380,6 +379,7 @@ namespace Squad_Manager.UI
                 am.showMarker();
             foreach (Marker m in m_scene.Markers.ToArray())
                 imageViewer.addMarker(m);
+            imageViewer.cleanUp();
             statusReport(filename);
             return true;
         }
@@ -489,6 +489,7 @@ namespace Squad_Manager.UI
             scene.restoreFogOfWar(imageViewer.FogOfWar);
             foreach (ActorManager am in new List<ActorManager>(scene.actorGetAll()))
                 addActor(am);
+            imageViewer.cleanUp();
             if (scene.LastErrors.Length > 0)
                 MessageBox.Show(this, scene.LastErrors, Application.ProductName, MessageBoxButtons.OK, MessageBoxIcon.Warning);
             scene.externalActionExecute();
