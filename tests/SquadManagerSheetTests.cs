@@ -517,10 +517,10 @@ namespace Tests
                     CharacterSheet s = sheetOf(f, m);
                     ToolStripStatusLabel status = field<ToolStripStatusLabel>(f, "statusLabel");
 
-                    answer<InflictDamage>(d => { field<NumericUpDown>(d, "numDV").Value = 6; field<NumericUpDown>(d, "numHits").Value = 2; field<CheckBox>(d, "checkFullDefense").Checked = true; });
+                    answer<InflictDamage>(d => { field<NumericUpDown>(d, "numDV").Text = "6"; field<NumericUpDown>(d, "numHits").Text = "2"; field<CheckBox>(d, "checkFullDefense").Checked = true; });
                     string asked = null;
-                    answer<AskForTestResult>(d => { asked = field<Label>(d, "labelTest").Text; field<NumericUpDown>(d, "numHits").Value = 2; });   // the player dodges with 2 hits
-                    call(s, "linkInflictDamage_LinkClicked", null, null);
+                    answer<AskForTestResult>(d => { asked = field<Label>(d, "labelTest").Text; field<NumericUpDown>(d, "numHits").Text = "2"; });   // the player types 2 hits: dodged
+                    call(s, "linkInflictDamage_LinkClicked", null, null);       // digits typed as the text box sets them (Mono drops one alone)
                     Assert.StartsWith("Dodge (3) + ", asked);                                // full defense: the Dodge skill counts
                     Assert.Equal("Tester dodged the attack.", status.Text);
 

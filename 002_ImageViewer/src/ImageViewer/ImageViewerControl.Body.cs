@@ -548,6 +548,7 @@ namespace ImageViewer
 				f.ClientSize = new Size(230, 62);
 				if (f.ShowDialog(this) != DialogResult.OK)
 					return 0;
+				NumericUpDownHelper.acceptTypedValues(f);
 				return MetricSystem ? (double)num.Value : (double)num.Value / DistanceDisplay.FeetPerMeter;
 			}
 		}

@@ -97,6 +97,7 @@ namespace ImageViewer
 
         public Marker getMarker()
         {
+            NumericUpDownHelper.acceptTypedValues(this);
             Marker m = new Marker((Marker.Style)(comboStyle.SelectedIndex + 1), m_color, (int)numSize.Value);
             m.Name = txtName.Text.Length > 0 ? txtName.Text : null;
             if (chkImage.Checked)

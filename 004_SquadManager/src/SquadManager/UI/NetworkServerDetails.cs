@@ -283,6 +283,7 @@ namespace Squad_Manager.UI
 
         private void btnOK_Click(object sender, EventArgs e)
         {
+            ImageViewer.NumericUpDownHelper.acceptTypedValues(this);
             this.DialogResult = DialogResult.OK;
             this.Close();
         }

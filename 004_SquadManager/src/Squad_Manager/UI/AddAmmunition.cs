@@ -109,6 +109,7 @@ namespace Squad_Manager.UI
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
+            ImageViewer.NumericUpDownHelper.acceptTypedValues(this);
             if (textName.Text.Trim().Length == 0)
             {
                 textName.Focus();

@@ -108,6 +108,7 @@ namespace Squad_Manager.UI
 
         private void buttonOK_Click(object sender, EventArgs e)
         {
+            ImageViewer.NumericUpDownHelper.acceptTypedValues(this);
             if (m_modified != null)
             {
                 m_modified.Rank = Decimal.ToInt32(numRank.Value);

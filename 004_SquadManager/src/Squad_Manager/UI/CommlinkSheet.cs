@@ -244,6 +244,7 @@ namespace Squad_Manager.UI
 
         private void buttonAddProgram_Click(object sender, EventArgs e)
         {
+            ImageViewer.NumericUpDownHelper.acceptTypedValues(this);
             string name = comboProgramName.Text.Trim();
             if (name.Length == 0 || m_link == null)
                 return;
@@ -271,6 +272,7 @@ namespace Squad_Manager.UI
 
         private void buttonClose_Click(object sender, EventArgs e)
         {
+            ImageViewer.NumericUpDownHelper.acceptTypedValues(this);
             Close();
         }
 

@@ -1222,6 +1222,7 @@ namespace Squad_Manager.UI {
 		}
 
 		private void buttonRoll_Click(object sender, EventArgs e) {
+			ImageViewer.NumericUpDownHelper.acceptTypedValues(this);
 			if(tabControl1.SelectedTab == tabSuccessTest) {
 				rollSuccessTest();
 			} else if(tabControl1.SelectedTab == tabOpposedTest) {
@@ -1253,6 +1254,7 @@ namespace Squad_Manager.UI {
 				return;
 			}
 			if(form.ShowDialog() == System.Windows.Forms.DialogResult.OK) {
+				ImageViewer.NumericUpDownHelper.acceptTypedValues(form);
 				int mod = form.getTotalModifiers();
 				switch(tabControl1.SelectedIndex) {
 					case 0:

@@ -170,6 +170,7 @@ namespace Squad_Manager.UI
 
         private void BeforeSwitchPages(object sender, Wizard.BeforeSwitchPagesEventArgs e)
         {
+            ImageViewer.NumericUpDownHelper.acceptTypedValues(this);
             if (pageHistory == null)
                 return;
 
@@ -268,6 +269,7 @@ namespace Squad_Manager.UI
 
         private void Finish(object sender, EventArgs e)
         {
+            ImageViewer.NumericUpDownHelper.acceptTypedValues(this);
             allowClosing = false;
             hideInterface();
             DialogResult = DialogResult.OK;
