@@ -124,6 +124,9 @@ namespace Tests
                 server.showImageAtClients(note);
                 server.setDecorationAtClients(DecorationLevel.HEAVY);
                 Assert.True(waitFor(() => c.Image.Size == note.Size && c.Decoration == DecorationLevel.HEAVY && c.FogOfWar.isVisible(new Point(25, 35))));
+                Bitmap card = new Bitmap(20, 10) { Tag = "card.png" };
+                server.showImageAtClients(card);                            // a new handout comes without the frame
+                Assert.True(waitFor(() => c.Image.Size == card.Size && c.Decoration == DecorationLevel.NONE));
                 server.resetAllClients();
                 Assert.True(waitFor(() => c.Image.Size == new Size(80, 60) && c.Decoration == DecorationLevel.NONE
                     && c.FogOfWar.isVisible(new Point(55, 45)) && !c.FogOfWar.isVisible(new Point(5, 5))));

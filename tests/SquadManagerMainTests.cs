@@ -208,7 +208,7 @@ namespace Tests
 
                 Label shutter = new Label { Visible = false };
                 f.registerShutter(shutter);
-                Message key = Message.Create(f.Handle, 0x100, (IntPtr)(int)Keys.F12, IntPtr.Zero);
+                Message key = Message.Create(f.Handle, 0x100, (IntPtr)(int)Keys.B, IntPtr.Zero);
                 f.blockTextInput(true);
                 Assert.False(f.PreFilterMessage(ref key));                // typing text: the hotkey does nothing
                 f.blockTextInput(false);
@@ -217,7 +217,7 @@ namespace Tests
                 f.PreFilterMessage(ref key);
                 Assert.False(shutter.Visible);
 
-                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Directory.CreateDirectory(Path.Combine(s_dir, "desktop")).FullName);
+                Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(s_dir, "desktop"));   // not there yet, as on a new account
                 string report = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), ErrorHandling.errorReportFileName);
                 Assert.StartsWith(s_dir, report);
                 long before = File.Exists(report) ? new FileInfo(report).Length : 0;

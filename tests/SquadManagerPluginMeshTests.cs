@@ -170,6 +170,10 @@ namespace Tests
                 Assert.Equal("Anna", host.GetSelectedCharacter().Name);
                 Assert.Equal(new[] { "Anna", "Bob" }, host.GetAllCharacters().ConvertAll(c => c.Name).ToArray());
                 Assert.Equal(-1f, host.GetDistanceBetweenCharacters(host.GetAllCharacters()[0], host.GetAllCharacters()[1])); // no markers on the map
+                anna.setMarker(new Marker(Marker.Style.Square, Color.Red, 10));
+                bob.setMarker(new Marker(Marker.Style.Square, Color.Blue, 10) { Coord = new Point(30, 40) });
+                Assert.Equal(-1f, host.GetDistanceBetweenCharacters(host.GetAllCharacters()[0], host.GetAllCharacters()[1])); // map not calibrated
+                Assert.Null(host.GetClosestCharacter(host.GetAllCharacters()[0]));
                 string answer = (string)plugin.GetType().GetMethod("Ask").Invoke(plugin, null);
                 Assert.Contains("Ausgewählt: Anna", answer);
                 Assert.Contains("Alle: Anna, Bob", answer);

@@ -72,6 +72,13 @@ namespace Tests
                 Assert.NotEqual(Color.Black.ToArgb(), lines.GetPixel(p.X, p.Y).ToArgb());
             foreach (Point p in new[] { new Point(25, 20), new Point(5, 5), new Point(11, 20), new Point(25, 11) })
                 Assert.Equal(Color.Black.ToArgb(), lines.GetPixel(p.X, p.Y).ToArgb());
+            // a steep line from a pen wider than a pixel has 2-pixel runs that overlap row to row: still one line
+            Bitmap b = new Bitmap(80, 80, PixelFormat.Format24bppRgb);
+            using (Graphics g = Graphics.FromImage(b))
+                g.DrawLine(new Pen(Color.White, 1.5f), 10, 70, 50, 10);
+            LineDetector sloped = new LineDetector(RLEBitmap.fromThreshold(b, false));
+            sloped.detectLines();
+            Assert.Single(SquadManagerStart.field<System.Collections.ArrayList>(sloped, "_lines"));
         }
     }
 }

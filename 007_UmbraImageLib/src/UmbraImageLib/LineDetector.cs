@@ -137,13 +137,21 @@ namespace UmbraImageLib
                     if (Math.Abs(r.row - end.Y) > 1)
                         continue;
                     Point near = new Point(r.startingCell, r.row), far = new Point(r.endingCell, r.row);
-                    if ((near - expected).Length > (far - expected).Length)
+                    //far is the end further along the line (of two level ends, the one further from the expected point)
+                    double along = (far - end).X * dir.X + (far - end).Y * dir.Y - (near - end).X * dir.X - (near - end).Y * dir.Y;
+                    if (along < 0 || (along == 0 && (near - expected).Length > (far - expected).Length))
                     {
                         Point t = near; near = far; far = t;
                     }
                     Vector toNear = near - end, toFar = far - end, n = dir.normal();
-                    if ((near - expected).Length > range || toNear.X * dir.X + toNear.Y * dir.Y <= 0
-                        || Math.Abs(toFar.X * n.X + toFar.Y * n.Y) > range)
+                    //the run may start behind the end (the runs of a sloped line overlap), but it must lead on with both ends close to the line
+                    if ((near - expected).X * dir.X + (near - expected).Y * dir.Y > range || (toNear.X * dir.X + toNear.Y * dir.Y <= 0 && toFar.X * dir.X + toFar.Y * dir.Y <= 0)
+                        || Math.Abs(toFar.X * n.X + toFar.Y * n.Y) > range || Math.Abs(toNear.X * n.X + toNear.Y * n.Y) > maxRange)
+                        continue;
+                    //and the line must not bend away from the point where this extension started
+                    Point fixedEnd = direction == extensionDirection.P1 ? l.p2 : l.p1;
+                    Vector chord = far - fixedEnd, fromFixed = start - fixedEnd;
+                    if (chord.Length > 0 && Math.Abs(fromFixed.X * chord.Y - fromFixed.Y * chord.X) / chord.Length > maxRange)
                         continue;
                     if (direction == extensionDirection.P1)
                         l = new Line(far, l.p2);

@@ -70,7 +70,7 @@ namespace Squad_Manager.UI
             this.labelAttack.BackColor = Color.Transparent;
             this.labelAttack.Location = new Point(12, 9);
             this.labelAttack.Name = "labelAttack";
-            this.labelAttack.Size = new Size(260, 40);
+            this.labelAttack.Size = new Size(260, 56);
             this.Controls.Add(this.labelAttack);
             // 
             // radios
@@ -79,7 +79,7 @@ namespace Squad_Manager.UI
             {
                 this.radios[i] = new RadioButton();
                 this.radios[i].BackColor = Color.Transparent;
-                this.radios[i].Location = new Point(24, 54 + i * 22);
+                this.radios[i].Location = new Point(24, 70 + i * 22);
                 this.radios[i].Name = "radio" + ranges[i];
                 this.radios[i].Size = new Size(248, 20);
                 this.radios[i].TabIndex = i;
@@ -93,7 +93,7 @@ namespace Squad_Manager.UI
             // 
             this.buttonOK.BackColor = Color.FromArgb(192, 255, 192);
             this.buttonOK.ForeColor = Color.Black;
-            this.buttonOK.Location = new Point(97, 190);
+            this.buttonOK.Location = new Point(97, 206);
             this.buttonOK.Name = "buttonOK";
             this.buttonOK.Size = new Size(90, 23);
             this.buttonOK.TabIndex = ranges.Length;
@@ -108,7 +108,7 @@ namespace Squad_Manager.UI
             this.AutoScaleMode = AutoScaleMode.Font;
             this.BackColor = Color.Black;
             this.BackgroundImage = global::Squad_Manager.Properties.Resources.bg;
-            this.ClientSize = new Size(284, 224);
+            this.ClientSize = new Size(284, 240);
             this.ForeColor = Color.Lime;
             this.FormBorderStyle = FormBorderStyle.FixedToolWindow;
             this.MaximizeBox = false;

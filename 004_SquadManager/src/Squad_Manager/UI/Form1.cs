@@ -21,7 +21,7 @@ namespace Squad_Manager.UI
     {
         private static Form1 s_instance;
         private static CultureInfo s_uiCulture = Thread.CurrentThread.CurrentUICulture;
-        private const Keys ShutterHotkey = Keys.F12;
+        private const Keys ShutterHotkey = Keys.B;
 
         private readonly List<ActorManager> m_actors = new List<ActorManager>();
         private readonly List<Label> m_shutters = new List<Label>();

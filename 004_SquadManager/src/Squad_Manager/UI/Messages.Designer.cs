@@ -1470,7 +1470,7 @@ namespace Squad_Manager.UI {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to {0}Success!.
+        ///   Looks up a localized string similar to A{0} success!.
         /// </summary>
         internal static string Headline_0_Success {
             get {

@@ -377,6 +377,7 @@ namespace ImageViewer
 					if (message == "handout")
 					{
 						handoutName = Encoding.UTF8.GetString (binary);
+						Decoration = DecorationLevel.NONE;
 						markers.Clear ();
 						clearAllPositionMarkers ();
 						showOrRequestImage (handoutName);

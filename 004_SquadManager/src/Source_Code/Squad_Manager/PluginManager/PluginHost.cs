@@ -231,11 +231,11 @@ namespace PluginManager
             return closest;
         }
 
-        /// <returns>the distance on the calibrated map, -1 if one of them has no marker on it</returns>
+        /// <returns>the distance on the calibrated map, -1 if one of them has no marker on it or the map is not calibrated</returns>
         public float GetDistanceBetweenCharacters(ISquadManagerCharacterInterface A, ISquadManagerCharacterInterface B)
         {
             Marker a = markerOf(A), b = markerOf(B);
-            if (a == null || b == null)
+            if (a == null || b == null || !Form1.getInstance().getMasterLayout().IsCalibrated)
                 return -1;
             return (float)Form1.getInstance().getMasterLayout().getCalibratedDistance(a, b);
         }

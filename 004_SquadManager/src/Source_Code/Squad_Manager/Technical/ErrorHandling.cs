@@ -27,6 +27,7 @@ namespace Squad_Manager.Technical
             {
                 // This text is always added, making the file longer over time
                 // if it is not deleted.
+                Directory.CreateDirectory(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory));
                 errorFile = new FileStream(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory) + Path.DirectorySeparatorChar + errorReportFileName, FileMode.Append);
                 errorWriter = new StreamWriter(errorFile);
                 errorWriter.AutoFlush = true;
