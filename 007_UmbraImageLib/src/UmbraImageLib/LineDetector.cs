@@ -138,15 +138,15 @@ namespace UmbraImageLib
                         continue;
                     Point near = new Point(r.startingCell, r.row), far = new Point(r.endingCell, r.row);
                     //far is the end further along the line (of two level ends, the one further from the expected point)
-                    double along = (far - end).X * dir.X + (far - end).Y * dir.Y - (near - end).X * dir.X - (near - end).Y * dir.Y;
+                    double along = dot(far - end, dir) - dot(near - end, dir);
                     if (along < 0 || (along == 0 && (near - expected).Length > (far - expected).Length))
                     {
                         Point t = near; near = far; far = t;
                     }
                     Vector toNear = near - end, toFar = far - end, n = dir.normal();
                     //the run may start behind the end (the runs of a sloped line overlap), but it must lead on with both ends close to the line
-                    if ((near - expected).X * dir.X + (near - expected).Y * dir.Y > range || (toNear.X * dir.X + toNear.Y * dir.Y <= 0 && toFar.X * dir.X + toFar.Y * dir.Y <= 0)
-                        || Math.Abs(toFar.X * n.X + toFar.Y * n.Y) > range || Math.Abs(toNear.X * n.X + toNear.Y * n.Y) > maxRange)
+                    if (dot(near - expected, dir) > range || (dot(toNear, dir) <= 0 && dot(toFar, dir) <= 0)
+                        || Math.Abs(dot(toFar, n)) > range || Math.Abs(dot(toNear, n)) > maxRange)
                         continue;
                     //and the line must not bend away from the point where this extension started
                     Point fixedEnd = direction == extensionDirection.P1 ? l.p2 : l.p1;
@@ -165,6 +165,11 @@ namespace UmbraImageLib
                 }
             }
             return removedBefore;
+        }
+
+        private static double dot(Vector a, Vector b)
+        {
+            return a.X * b.X + a.Y * b.Y;
         }
 
         public Bitmap toBitmap()
