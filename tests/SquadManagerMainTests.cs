@@ -216,6 +216,13 @@ namespace Tests
                 Assert.True(shutter.Visible);
                 f.PreFilterMessage(ref key);
                 Assert.False(shutter.Visible);
+                foreach (Control box in new Control[] { new TextBox(), new ComboBox() })   // a file dialog's name field is a ComboBox
+                {
+                    f.Controls.Add(box);
+                    Message typed = Message.Create(box.Handle, 0x100, (IntPtr)(int)Keys.B, IntPtr.Zero);
+                    Assert.False(f.PreFilterMessage(ref typed));          // a b typed into a text field stays there
+                    Assert.False(shutter.Visible);
+                }
 
                 Environment.SetEnvironmentVariable("XDG_DESKTOP_DIR", Path.Combine(s_dir, "desktop"));   // not there yet, as on a new account
                 string report = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), ErrorHandling.errorReportFileName);

@@ -323,6 +323,7 @@ namespace Tests
                 Assert.Equal(DialogResult.OK, result);
                 Assert.NotEmpty(wizard.GeneratedCharacters);
                 Assert.All(wizard.GeneratedCharacters, cm => Assert.True(cm.NPC));
+                Assert.All(wizard.GeneratedCharacters, cm => Assert.False(cm.ContextMenu.InvokeRequired));   // its menu opens on Mono
             }
         }
 
