@@ -669,9 +669,10 @@ namespace Squad_Manager.UI
         /// <summary> The shutter hotkey hides and shows the registered shutters (not while text is typed). </summary>
         public bool PreFilterMessage(ref Message m)
         {
+            if (m.Msg != WM_KEYDOWN || m_textInputBlocked || ((Keys)(int)m.WParam.ToInt64() & Keys.KeyCode) != ShutterHotkey)
+                return false;
             Control target = Control.FromHandle(m.HWnd);    // on Mono a ComboBox keeps the focus of its edit part
-            if (m.Msg != WM_KEYDOWN || m_textInputBlocked || ((Keys)(int)m.WParam.ToInt64() & Keys.KeyCode) != ShutterHotkey
-                || target is TextBoxBase || target is ComboBox && ((ComboBox)target).DropDownStyle != ComboBoxStyle.DropDownList)
+            if (target is TextBoxBase || target is ComboBox && ((ComboBox)target).DropDownStyle != ComboBoxStyle.DropDownList)
                 return false;
             toggleShutters();
             return true;

@@ -790,7 +790,7 @@ namespace Squad_Manager.UI
                 c = gen.getLeaderFromDataset(baseName + " " + Messages.Leader, baseName);
                 if (this.CreateMarkers)
                     c.SignatureColor = ApiInterface.colorHlsToRgb(markerColorHue, 75, 100);
-                CharManager cm = (CharManager)Invoke(new Func<CharManager>(() => new CharManager(c, true, false)));
+                CharManager cm = createOnWindowThread(c);
                 this.generatedChars.Add(cm);
                 threadCreateActors.ReportProgress(++progress * 100 / this.number);
             }
@@ -801,7 +801,7 @@ namespace Squad_Manager.UI
                 c = gen.getMagicianFromDataset(baseName + " " + Messages.Magician, baseName);
                 if (this.CreateMarkers)
                     c.SignatureColor = ApiInterface.colorHlsToRgb(markerColorHue, 25, 100);
-                CharManager cm = (CharManager)Invoke(new Func<CharManager>(() => new CharManager(c, true, false)));
+                CharManager cm = createOnWindowThread(c);
                 this.generatedChars.Add(cm);
                 threadCreateActors.ReportProgress(++progress * 100 / this.number);
             }
@@ -812,7 +812,7 @@ namespace Squad_Manager.UI
                 c = gen.getTechnicianFromDataset(baseName + " " + Messages.Technician, baseName);
                 if (this.CreateMarkers)
                     c.SignatureColor = ApiInterface.colorHlsToRgb(markerColorHue, 25, 100);
-                CharManager cm = (CharManager)Invoke(new Func<CharManager>(() => new CharManager(c, true, false)));
+                CharManager cm = createOnWindowThread(c);
                 this.generatedChars.Add(cm);
                 threadCreateActors.ReportProgress(++progress * 100 / this.number);
             }
@@ -823,7 +823,7 @@ namespace Squad_Manager.UI
                 c = gen.getDriverFromDataset(baseName + " " + Messages.Driver, baseName);
                 if (this.CreateMarkers)
                     c.SignatureColor = ApiInterface.colorHlsToRgb(markerColorHue, 25, 100);
-                CharManager cm = (CharManager)Invoke(new Func<CharManager>(() => new CharManager(c, true, false)));
+                CharManager cm = createOnWindowThread(c);
                 this.generatedChars.Add(cm);
                 threadCreateActors.ReportProgress(++progress * 100 / this.number);
             }
@@ -839,10 +839,16 @@ namespace Squad_Manager.UI
                 c = gen.getNpcFromDataset(baseName + displayAppendix, baseName);
                 if (this.CreateMarkers)
                     c.SignatureColor = ApiInterface.colorHlsToRgb(markerColorHue, val, 100);
-                CharManager cm = (CharManager)Invoke(new Func<CharManager>(() => new CharManager(c, true, false)));
+                CharManager cm = createOnWindowThread(c);
                 this.generatedChars.Add(cm);
                 threadCreateActors.ReportProgress(++progress * 100 / this.number);
             }
+        }
+
+        /// <summary> The manager's context menus only open on Mono when their handles are made on the window's thread. </summary>
+        private CharManager createOnWindowThread(Character c)
+        {
+            return (CharManager)Invoke(new Func<CharManager>(() => new CharManager(c, true, false)));
         }
 
         private void threadCreateActors_RunWorkerCompleted(object sender, RunWorkerCompletedEventArgs e)
