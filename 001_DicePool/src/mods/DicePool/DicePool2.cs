@@ -25,9 +25,12 @@ namespace DicePoolServiceProvider
         public static int rollSingleDie()
         {
             byte[] bytes = new byte[1];
-            rng.GetBytes(bytes);
+            do
+            {
+                rng.GetBytes(bytes);
+            } while (bytes[0] >= 252);
             
-            // Converts the bytes (0-255) to 1 - 6.
+            // Converts the bytes (0-251) to 1 - 6.
             return Convert.ToInt32(bytes[0]) % 6 + 1;
         }
 
