@@ -56,13 +56,14 @@ namespace ImageViewer
         {
             int w = (image.Width + 7) / 8 * 8, h = (image.Height + 7) / 8 * 8, stride = ((w + 31) / 32) * 4;
             byte[] xor = new byte[stride * h], and = new byte[stride * h];
+            for (int k = 0; k < and.Length; k++) and[k] = 0xFF;
             for (int y = 0; y < image.Height; y++)
                 for (int x = 0; x < image.Width; x++)
                 {
                     Color c = image.GetPixel(x, y);
                     int i = (h - 1 - y) * stride + x / 8, bit = 0x80 >> (x % 8);
-                    if (c.A == 0) and[i] |= (byte)bit;
-                    else if (c.R + c.G + c.B > 3 * 127) xor[i] |= (byte)bit;
+                    if (c.A != 0) and[i] &= (byte)~bit;
+                    if (c.A != 0 && c.R + c.G + c.B > 3 * 127) xor[i] |= (byte)bit;
                 }
             System.IO.MemoryStream ms = new System.IO.MemoryStream();
             System.IO.BinaryWriter bw = new System.IO.BinaryWriter(ms);
