@@ -19,7 +19,9 @@ namespace ImageViewer
 		internal static byte[] build (NetworkIDs id, string message, byte[] binary)
 		{
 			byte[] str = message == null ? new byte[0] : Encoding.UTF8.GetBytes (message);
-			int prefix = (message != null && binary != null && id != NetworkIDs.POINT) ? 4 : 0;
+			int prefix = ((message != null && binary != null && id != NetworkIDs.POINT)
+				|| id == NetworkIDs.IMAGE || id == NetworkIDs.REPAINT || id == NetworkIDs.SELECTION
+				|| id == NetworkIDs.SELECTION_POLY || id == NetworkIDs.GENERIC_BINARY) ? 4 : 0;
 			int binLength = binary == null ? 0 : binary.Length;
 
 			byte[] buffer = new byte[headerSize + prefix + binLength + str.Length];
