@@ -399,7 +399,16 @@ namespace ImageViewer
 		{
 			// read it...
 			byte[] recvBuffer = new byte[expected];
-			int totalNumBytesRead = sender.GetStream ().Read (recvBuffer, 0, recvBuffer.Length);
+			int totalNumBytesRead = 0;
+			while (totalNumBytesRead < recvBuffer.Length)
+			{
+				int numBytesRead = sender.GetStream ().Read (recvBuffer, totalNumBytesRead, recvBuffer.Length - totalNumBytesRead);
+				if (numBytesRead <= 0)
+					break;
+				totalNumBytesRead += numBytesRead;
+			}
+			if (totalNumBytesRead == 0)
+				return;
 
 			// get the command indentifier and the message
 			*id = (NetworkIDs)recvBuffer[0];
@@ -426,7 +435,11 @@ namespace ImageViewer
 
 				case NetworkIDs.GENERIC_BINARY:
 					{
+						if (totalNumBytesRead < 5)
+							break;
 						int binaryLength = BitConverter.ToInt32 (recvBuffer, 1);
+						if (binaryLength < 0 || binaryLength > totalNumBytesRead - 5)
+							break;
 
 						binary = null;
 						byte[] tempBin2 = new byte[binaryLength];
@@ -437,7 +450,7 @@ namespace ImageViewer
 
 						// copy the rest as a string
 						int messageStart = (binaryLength) + 5;
-						message = Encoding.UTF8.GetString (recvBuffer, messageStart, recvBuffer.Length - messageStart);
+						message = Encoding.UTF8.GetString (recvBuffer, messageStart, totalNumBytesRead - messageStart);
 					}
 					break;
 			}
@@ -477,6 +490,12 @@ namespace ImageViewer
 					// also reselect the FOW regions
 					if (m_master.FogOfWar != null)
 					{
+						m_master.FogOfWar.OnSelectionRectAdded -= this.fowRectAdded;
+						m_master.FogOfWar.OnSelectionRectRemoved -= this.fowRectRemoved;
+						m_master.FogOfWar.OnSelectionEllAdded -= this.fowEllAdded;
+						m_master.FogOfWar.OnSelectionEllRemoved -= this.fowEllRemoved;
+						m_master.FogOfWar.OnSelectionPolyAdded -= this.fowPolyAdded;
+						m_master.FogOfWar.OnSelectionPolyRemoved -= this.fowPolyRemoved;
 						m_master.FogOfWar.OnSelectionRectAdded += this.fowRectAdded;
 						m_master.FogOfWar.OnSelectionRectRemoved += this.fowRectRemoved;
 						m_master.FogOfWar.OnSelectionEllAdded += this.fowEllAdded;
