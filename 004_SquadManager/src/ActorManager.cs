@@ -130,6 +130,12 @@ namespace Squad_Manager.Actors
                 if (value != null)
                 {
                     m_filename = value;
+                    if (m_fileWatcher != null)
+                    {
+                        m_fileWatcher.EnableRaisingEvents = false;
+                        m_fileWatcher.Changed -= new FileSystemEventHandler(actorFileChanged);
+                        m_fileWatcher.Dispose();
+                    }
                     m_fileWatcher = new FileSystemWatcher(Filepath, Filename);
                     m_fileWatcher.EnableRaisingEvents = true;
                     m_fileWatcher.Changed += new FileSystemEventHandler(actorFileChanged);
