@@ -98,6 +98,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_name != value)
                 {
+                    this.m_name = value;
                     handler = this.OnChange;
                     if (handler != null)
                     {
@@ -118,6 +119,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_isAdditive != value)
                 {
+                    this.m_isAdditive = value;
                     handler = this.OnChange;
                     if (handler != null)
                     {
@@ -140,6 +142,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_isActive != value)
                 {
+                    this.m_isActive = value;
                     handler = this.OnChange;
                     if (handler != null)
                     {
@@ -160,6 +163,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_ballistic != value)
                 {
+                    this.m_ballistic = value;
                     handler = this.OnChange;
                     if (handler != null)
                     {
@@ -180,6 +184,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_impact != value)
                 {
+                    this.m_impact = value;
                     handler = this.OnChange;
                     if (handler != null)
                     {
@@ -200,6 +205,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_mod_chemical != value)
                 {
+                    this.m_mod_chemical = value;
                     handler = this.OnModificationChange;
                     if (handler != null)
                     {
@@ -220,6 +226,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_mod_fire != value)
                 {
+                    this.m_mod_fire = value;
                     handler = this.OnModificationChange;
                     if (handler != null)
                     {
@@ -240,6 +247,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_mod_insulation != value)
                 {
+                    this.m_mod_insulation = value;
                     handler = this.OnModificationChange;
                     if (handler != null)
                     {
@@ -260,6 +268,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_mod_nonconductivity != value)
                 {
+                    this.m_mod_nonconductivity = value;
                     handler = this.OnModificationChange;
                     if (handler != null)
                     {
@@ -280,6 +289,7 @@ namespace Squad_Manager
                 Squad_Manager.Armor.ArmorChangedHandler handler = null;
                 if (this.m_mod_thermal != value)
                 {
+                    this.m_mod_thermal = value;
                     handler = this.OnModificationChange;
                     if (handler != null)
                     {
