@@ -118,6 +118,8 @@ namespace Tests
                 Assert.True(fog.isVisible(new Point(0, 0)) && fog.isVisible(new Point(99, 49)));
                 Assert.False(fog.isVisible(new Point(100, 49)) || fog.isVisible(new Point(50, 50)));
                 Assert.Equal("Squad Manager - lager", f.Text);
+                again.C.setEdge(2);                                            // an opened actor edited on its sheet changes the scene
+                Assert.Equal("Squad Manager - lager *", f.Text);
             }
         }
 

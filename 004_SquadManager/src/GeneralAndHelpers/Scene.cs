@@ -705,6 +705,7 @@ namespace Squad_Manager.General
                         {
                             cm.FilenameFull = filename;
                             m_actors.Add(cm);
+                            cm.A.OnChange += new ActorWasChangedEventHandler(actorChanged);
                             sub2 = sub2.NextSibling;
                             if (sub2 != null && sub2.Name == "Marker")
                             {
