@@ -312,7 +312,7 @@ namespace Squad_Manager.Actors
             Int = new Attribute(6, 1, 1, Attribute.Type.INT);
             Log = new Attribute(6, 1, 1, Attribute.Type.LOG);
             Wil = new Attribute(6, 1, 1, Attribute.Type.WIL);
-            Ini = new Attribute(12, 2, 2, Attribute.Type.BOD);
+            Ini = new Attribute(12, 2, 2, Attribute.Type.INI);
             Magic = new Attribute(12, 0, 0, Attribute.Type.MAG);
             Resonance = new Attribute(12, 0, 0, Attribute.Type.RES);
             m_edge = 1;
@@ -1619,7 +1619,7 @@ namespace Squad_Manager.Actors
                 if (isInit)
                 {
                     if (m_onMetatypeChange != null) { m_onMetatypeChange(this, value); }
-                    if (base.getPortrait() == null) { InvokeOnPortraitChange(getPortrait()); }
+                    if (base.getPortrait() == null) { InvokeOnPortraitChange(getPortraitExtended()); }
                     else { InvokeOnChange(); }
                 }
             }
