@@ -124,8 +124,8 @@ namespace Squad_Manager.UI
             this.MinimizeBox = false;
             this.Name = "AskForInitiative";
             this.ShowInTaskbar = false;
-            this.Enter += new EventHandler(this.AskForInitiative_Enter);
-            this.Leave += new EventHandler(this.AskForInitiative_Leave);
+            this.Activated += new EventHandler(this.AskForInitiative_Enter);
+            this.Deactivate += new EventHandler(this.AskForInitiative_Leave);
             this.ResumeLayout(false);
             this.PerformLayout();
         }
