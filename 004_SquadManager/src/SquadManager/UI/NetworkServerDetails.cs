@@ -87,7 +87,7 @@ namespace Squad_Manager.UI
                 Stream stream = resp.GetResponseStream();
                 byte[] buf = new byte[1024];
                 int len = 1;
-                Encoding enc = Encoding.GetEncoding(resp.CharacterSet);
+                Encoding enc = string.IsNullOrEmpty(resp.CharacterSet) ? Encoding.UTF8 : Encoding.GetEncoding(resp.CharacterSet);
                 string tempString;
                 while (len > 0)
                 {
@@ -134,7 +134,7 @@ namespace Squad_Manager.UI
                 Stream stream = resp.GetResponseStream();
                 byte[] buf = new byte[1024];
                 int len = 1;
-                Encoding enc = Encoding.GetEncoding(resp.CharacterSet);
+                Encoding enc = string.IsNullOrEmpty(resp.CharacterSet) ? Encoding.UTF8 : Encoding.GetEncoding(resp.CharacterSet);
                 string tempString;
                 while (len > 0)
                 {
