@@ -275,6 +275,11 @@ namespace Tests
             // must-have skills come first, but no more skills than the skill count
             Character limited = generate(3, NpcGeneratorData.FocusType.Melee, 1, "Dodge", "Perception", "Archery").Single();
             Assert.Equal(new[] { "Dodge", "Perception" }, skills(limited).Select(s => s.Name).OrderBy(n => n));
+
+            // the Running Wild rulebook adds the critter contexts Mischief and Swarm
+            Options.setRulebookActive(Options.Rulebook.RunningWild, true);
+            try { Assert.Contains(NpcGeneratorData.ContextType.Swarm, new NpcGeneratorData { Rating = 3 }.allowedContexts()); }
+            finally { Options.setRulebookActive(Options.Rulebook.RunningWild, false); }
         }
 
         [Fact]

@@ -341,7 +341,11 @@ namespace Squad_Manager.Actors
                 contexts.Add(ContextType.Criminal);
                 contexts.Add(ContextType.Security);
                 contexts.Add(ContextType.Critter);
-                Options.isRulebookActive(Options.Rulebook.RunningWild);
+                if (Options.isRulebookActive(Options.Rulebook.RunningWild))
+                {
+                    contexts.Add(ContextType.Mischief);
+                    contexts.Add(ContextType.Swarm);
+                }
             }
             return contexts;
         }
