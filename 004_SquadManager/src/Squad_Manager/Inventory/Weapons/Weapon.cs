@@ -590,7 +590,7 @@ namespace Squad_Manager.Equipment {
                 if (this.IsHighVelocity && ((((mode == Weapon.AttackMode.SingleShot) || (mode == Weapon.AttackMode.NarrowBurst)) || (mode == Weapon.AttackMode.WideBurst)) || ((mode == Weapon.AttackMode.NarrowFullBurst) || (mode == Weapon.AttackMode.WideFullBurst)))) {
                     r = false;
                 }
-                else if ((mode == Weapon.AttackMode.SingleShot) || (mode == Weapon.AttackMode.HVNarrowFullBurst) || (mode == Weapon.AttackMode.HVWideFullBurst)) {
+                else if ((mode == Weapon.AttackMode.SingleShot) || (!this.IsHighVelocity && ((mode == Weapon.AttackMode.HVNarrowFullBurst) || (mode == Weapon.AttackMode.HVWideFullBurst)))) {
                     r = false;
                 }
                 else {
