@@ -278,6 +278,10 @@ namespace Tests
                 field<ToolStripMenuItem>(s, "einenEdgepunktAuffüllenToolStripMenuItem").PerformClick();
                 Assert.Equal(2, m.C.getRemainingEdge());
 
+                call(s, "singleValueKeyDown", field<TextBox>(s, "textMag"), new KeyEventArgs(Keys.Return));   // a mundane's "-": the awakening menu
+                ContextMenuStrip awakening = field<ContextMenuStrip>(s, "contextMagicAttribute");
+                Assert.True(awakening.Visible);
+                awakening.Close();
                 call(s, "contextMagicItemClicked", new ToolStripMenuItem { Tag = Character.Awakened.MAGICIAN }, EventArgs.Empty);
                 call(s, "singleValueKeyDown", field<TextBox>(s, "textMag"), new KeyEventArgs(Keys.Up));
                 call(s, "singleValueKeyDown", field<TextBox>(s, "textDurch"), new KeyEventArgs(Keys.Up));
@@ -291,9 +295,11 @@ namespace Tests
                 Assert.Equal(new object[] { m.C.getAttribute(Attribute.Type.MAG).NaturalValue, 2, 4.5f, "Ein Test", "Bea" },
                              new object[] { 2, m.C.getAttributeValue(Attribute.Type.PASS), m.C.getEssence(), m.C.Story, m.A.Name });
                 Assert.Contains("Bea", s.Text);
+                call(s, "contextMagicItemClicked", new ToolStripMenuItem { Tag = Character.Awakened.TECHONMANCER }, EventArgs.Empty);
+                call(s, "singleValueKeyDown", field<TextBox>(s, "textMag"), new KeyEventArgs(Keys.Up));   // Resonance 2 (was Magic) + 1
 
                 CharManager back = reload(m);                                              // and saved with the character
-                Assert.Equal(new object[] { "Bea", 4, 2, "Ein Test" }, new object[] { back.C.Name, back.C.getAttribute(Attribute.Type.BOD).NaturalValue, back.C.getAttributeValue(Attribute.Type.EDG), back.C.Story });
+                Assert.Equal(new object[] { "Bea", 4, 2, "Ein Test", 3 }, new object[] { back.C.Name, back.C.getAttribute(Attribute.Type.BOD).NaturalValue, back.C.getAttributeValue(Attribute.Type.EDG), back.C.Story, back.C.getAttributeValue(Attribute.Type.RES) });
 
                 call(s, "linkGenerateValues_LinkClicked", null, null);                     // NPC: random values, perception, commlink
                 Assert.NotNull(m.C.searchSkill("Perception"));

@@ -2366,7 +2366,11 @@ namespace Squad_Manager.UI {
                     adjustSingleValue((TextBox) sender, -1);
                     break;
                 case Keys.Return:
-                    singleValueClicked(sender, null);
+                    if (sender == textMag) {
+                        textMag_Click(sender, null);
+                    } else {
+                        singleValueClicked(sender, null);
+                    }
                     break;
                 default:
                     return;

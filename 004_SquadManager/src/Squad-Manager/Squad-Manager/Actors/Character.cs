@@ -481,6 +481,9 @@ namespace Squad_Manager.Actors
                 case (Attribute.Type.MAG):
                     returnvalue = Magic.NaturalValue;
                     break;
+                case (Attribute.Type.RES):
+                    returnvalue = Resonance.NaturalValue;
+                    break;
                 case (Attribute.Type.EDG):
                     returnvalue = m_edge;
                     break;
