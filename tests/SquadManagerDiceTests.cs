@@ -149,6 +149,11 @@ namespace Tests
                     Assert.Equal(String.Format(M("_0_1_2_SuccessTest"), 4, 3, 2), lines[0]);
                     Assert.Contains(String.Format(M("WithATotalOf_0_Dice_1_"), 6, ""), lines);
                     Assert.Equal(6, lines.Count - lines.IndexOf(M("HeadlineResults")) - 1);   // one line per die
+                    NumericUpDown total = field<NumericUpDown>(dt, "numSucTotalPool");
+                    total.Value = 50;                                        // more than the modifier can make up: it stops at +30
+                    Assert.Equal(30, field<NumericUpDown>(dt, "numSucMod").Value);
+                    field<NumericUpDown>(dt, "numSucAttr").Value = 5;          // and the total still follows the parts
+                    Assert.Equal(5 + 3 + 30, total.Value);
 
                     dt.prepareTest(4, 3, 0, 2, 1, 0, 0, 0);
                     lines = roll(dt);

@@ -1089,6 +1089,7 @@ namespace Squad_Manager.UI {
 				return;
 			}
 			ignoreChanges = true;
+			try {
 			//get edge
 			int edge = Convert.ToInt32(numSucEdge.Value);
 			if((m_usingEdge != null) && checkSucEdge.Checked) {
@@ -1131,9 +1132,11 @@ namespace Squad_Manager.UI {
 					//subtract addidional 2
 					temp -= 2;
 				}
-				numSucMod.Value = temp;
+				numSucMod.Value = Math.Max(numSucMod.Minimum, Math.Min(numSucMod.Maximum, temp));
 			}
-			ignoreChanges = false;
+			} finally {
+				ignoreChanges = false;
+			}
 		}
 		#endregion
 
