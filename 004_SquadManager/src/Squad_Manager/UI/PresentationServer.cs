@@ -264,14 +264,16 @@ namespace Squad_Manager.UI
 					messagename += "_loop";
 
 				soundFilenameToPath[shortenedName] = filename;
-				server.sendCustomDataToClients( messagename, new byte[1] );
+				if( server != null )
+					server.sendCustomDataToClients( messagename, new byte[1] );
 			}
 			stream.Close();
 		}
 		public void stopSoundAtClients()
 		{
 			string messagename = "sound_stop";
-			server.sendCustomDataToClients( messagename, new byte[1] );
+			if( server != null )
+				server.sendCustomDataToClients( messagename, new byte[1] );
 		}
 
 		public void handleServerData( string messageName, byte[] messageData, TcpClient client )
@@ -342,7 +344,8 @@ namespace Squad_Manager.UI
 				statusWindow = new NetworkStatusWindow( password, port );
 				statusWindow.kickRequest += kickClient;
 				statusWindow.Closed += applyChanges;
-				statusWindow.setClientList( server.getConnectedClients() );
+				if( server != null )
+					statusWindow.setClientList( server.getConnectedClients() );
 			}
 			if( statusWindow.Visible )
 			{
