@@ -674,7 +674,7 @@ namespace Squad_Manager
 					mods -= 2;
 				}
 				
-				update = mods;
+				update = Math.Max(numSucMod.Minimum, Math.Min(numSucMod.Maximum, mods));
 				numSucMod.Value = update;
 			}
 
