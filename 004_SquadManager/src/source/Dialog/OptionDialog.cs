@@ -80,6 +80,12 @@ namespace Squad_Manager
             Options.ShowPWindowBorders = this.chkShowVisibleFrame.Checked;
             Options.PreferBase64ImagesForChars = this.chkPreferBase64ImagesForChars.Checked;
             Options.SaveMetaInformationForBlueprints = this.chkSaveBlueprintMetadata.Checked;
+
+            for (int i = 0; i < this.checkHouseRules.Items.Count; i++)
+            {
+                HouseRules.Rule rule = (HouseRules.Rule)this.checkHouseRules.Items[i];
+                rule.IsActive = this.checkHouseRules.GetItemChecked(i);
+            }
  
             if (Directory.Exists(this.textDirCharFiles.Text))
                 Options.changeDefaultDirectory(Options.DefaultDirectory.CHARACTERS, this.textDirCharFiles.Text);
@@ -95,7 +101,6 @@ namespace Squad_Manager
         {
             HouseRules.Rule r = null;
             r = (HouseRules.Rule)this.checkHouseRules.Items[e.Index];
-            r.IsActive = (e.NewValue == CheckState.Checked);
         }
         private void btnOK_Click(object sender, EventArgs e)
         {
