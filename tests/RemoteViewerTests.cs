@@ -42,7 +42,7 @@ namespace Tests
                 ImageCache loaded = new ImageCache();
                 Assert.Equal(2, loaded.loadAllImages(dir + Path.DirectorySeparatorChar));
                 Assert.True(loaded.hasImage("tmp_1a_3_4.png"));
-                Assert.True(loaded.hasImage("portrait.png"));
+                Assert.True(loaded.hasImage("portrait.png") && loaded.hasImage("portrait"));   // found again by its object id
                 Assert.Null(loaded.getImage("notes.txt"));
                 Bitmap back = (Bitmap)loaded.getImage("tmp_1a_3_4.png");
                 Assert.Equal(new Size(4, 3), back.Size);

@@ -92,6 +92,11 @@ namespace SquadManagerRemoteViewer
                     // read from memory, so that the file isn't kept locked
                     Image img = Image.FromStream(new MemoryStream(File.ReadAllBytes(file)));
                     addImage(Path.GetFileName(file), img);
+                    if (ext == ".png")
+                    {
+                        // an object id without extension is stored as OBJECTID.png
+                        addImage(Path.GetFileNameWithoutExtension(file), img);
+                    }
                     numLoaded++;
                 }
                 catch (Exception)
