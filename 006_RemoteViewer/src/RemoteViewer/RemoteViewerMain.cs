@@ -38,7 +38,7 @@ namespace SquadManagerRemoteViewer
             }
             
             // store the path where the program and options are located
-            rootDir = Directory.GetCurrentDirectory() + Path.DirectorySeparatorChar;
+            rootDir = AppDomain.CurrentDomain.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             toolStripConnectionStatus.Text = "";
             
             // initialize cache and load options
