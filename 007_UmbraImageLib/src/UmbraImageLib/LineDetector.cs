@@ -99,7 +99,7 @@ namespace UmbraImageLib
                 }
                 //line has a minimum length of 3 by now
                 //horicontal line; extend to left - keep direction
-                i -= extendLine(ref l, extensionDirection.P1, confidence);
+                i = Math.Max(i - extendLine(ref l, extensionDirection.P1, confidence), -1);
                 extendLine(ref l, extensionDirection.P2, confidence);
                 //reinsert
                 _lines.Add(l);
