@@ -63,7 +63,7 @@ namespace UmbraImageLib
                     pixelsize = 1;
                     //change palette to brightness values instead of color values
                     re._internalPalette = new byte[256];
-                    for (int i = 0; i < 256; i++)
+                    for (int i = 0; i < 256 && i < img.Palette.Entries.Length; i++)
                     {
                         Color c = img.Palette.Entries[i];
                         re._internalPalette[i] = (byte)(c.R * 0.299 + c.G * 0.587 + c.B * 0.114);
@@ -471,6 +471,8 @@ namespace UmbraImageLib
                     newCurrentRun.endingCell = Math.Min(currentRun.endingCell, bRuns[n].endingCell);
                     Array.Resize(ref runs, runs.Length + 1);
                     runs[runs.Length - 1] = newCurrentRun;
+                    if (bRuns[n].endingCell > currentRun.endingCell)
+                        break;
                     n++;
                 }
                 if (n >= bRuns.Length)
