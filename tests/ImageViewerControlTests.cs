@@ -72,7 +72,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job1_ShowsTheImageZoomsSnappingToOnePansAndShowsActualSize()
+        public void ShowsTheImageZoomsSnappingToOnePansAndShowsActualSize()
         {
             Viewer v = new Viewer();
             using (Graphics g = Graphics.FromImage(v.Image)) g.FillRectangle(Brushes.Red, 195, 145, 10, 10);
@@ -105,7 +105,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job2_CalibratesWithALineAndMeasuresWithTheRuler()
+        public void CalibratesWithALineAndMeasuresWithTheRuler()
         {
             Viewer v = new Viewer();
             Form f = new Form { ClientSize = v.Size };
@@ -133,7 +133,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job3_FogOfWarIsRevealedAndHiddenByRectangleBrushPolygonAndAll()
+        public void FogOfWarIsRevealedAndHiddenByRectangleBrushPolygonAndAll()
         {
             Viewer v = new Viewer();
             Assert.False(v.Revealed(200, 150));                 // a new map is hidden
@@ -165,7 +165,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job4_MarkersArePlacedSelectedMovedDroppedAndDeleted()
+        public void MarkersArePlacedSelectedMovedDroppedAndDeleted()
         {
             Viewer v = new Viewer();
             Form f = new Form { ClientSize = v.Size };
@@ -223,7 +223,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job5_PolygonsArePaintedClicksAndVisibilityRequestsReachTheCaller()
+        public void PolygonsArePaintedClicksAndVisibilityRequestsReachTheCaller()
         {
             Viewer v = new Viewer();
             Point[] ready = null;
@@ -248,7 +248,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job6_BeaconsAreAnnouncedAndAnimated()
+        public void BeaconsAreAnnouncedAndAnimated()
         {
             Viewer v = new Viewer();
             object got = null;
@@ -269,7 +269,7 @@ namespace Tests
         }
 
         [Fact]
-        public void Job7_SlaveMirrorsItsMastersImageFogMarkersAndZoom()
+        public void SlaveMirrorsItsMastersImageFogMarkersAndZoom()
         {
             Viewer master = new Viewer();
             using (Graphics g = Graphics.FromImage(master.Image)) g.Clear(Color.Yellow);

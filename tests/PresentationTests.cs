@@ -20,7 +20,7 @@ using static Tests.SquadManagerStart;
 
 namespace Tests
 {
-    // issue 10: presenting the map from Squad Manager (PresentationServer, Form1's Präsentation menu) to the RemoteViewer on 127.0.0.1
+    // presenting the map from Squad Manager (PresentationServer, Form1's Präsentation menu) to the RemoteViewer on 127.0.0.1
     [Collection("SquadManager")]
     public class PresentationTests
     {

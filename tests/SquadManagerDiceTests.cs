@@ -16,7 +16,7 @@ using Attribute = Squad_Manager.Actors.Attribute;
 
 namespace Tests
 {
-    // issue 6: the dice window, tests from a character, a player's own roll and attacks, as Squad Manager joins them
+    // the dice window, tests from a character, a player's own roll and attacks, as Squad Manager joins them
     [Collection("SquadManager")]
     public class SquadManagerDiceTests
     {

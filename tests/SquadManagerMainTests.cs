@@ -16,7 +16,7 @@ using Attribute = Squad_Manager.Actors.Attribute;
 
 namespace Tests
 {
-    // issue 4: the main window as Program.Main starts it, and the rules behind its jobs
+    // the main window as Program.Main starts it, and the rules behind its jobs
     [Collection("SquadManager")]
     public class SquadManagerMainTests
     {

@@ -16,7 +16,7 @@ using static Tests.SquadManagerStart;
 
 namespace Tests
 {
-    // issue 9: scenes opened and saved from the main window's Szene menu
+    // scenes opened and saved from the main window's Szene menu
     [Collection("SquadManager")]
     public class SquadManagerSceneTests
     {
@@ -77,9 +77,9 @@ namespace Tests
         }
 
         [Fact]
-        public void Job1_SceneSavedAsSavedAndOpenedBringsBackMapActorWithDamageMarkersAndFog()
+        public void SceneSavedAsSavedAndOpenedBringsBackMapActorWithDamageMarkersAndFog()
         {
-            string dir = Path.Combine(s_dir, "job1");
+            string dir = Path.Combine(s_dir, "saved");
             using (Form1 f = start(dir))
             {
                 click(f, "menuNewScene");
@@ -124,9 +124,9 @@ namespace Tests
         }
 
         [Fact]
-        public void Job2_UnsavedSceneIsAutosavedOnClosingAndOpenedAgainAfterTheRestart()
+        public void UnsavedSceneIsAutosavedOnClosingAndOpenedAgainAfterTheRestart()
         {
-            string dir = Path.Combine(s_dir, "job2");
+            string dir = Path.Combine(s_dir, "autosave");
             string name;
             using (Form1 f = start(dir))
             {
@@ -154,9 +154,9 @@ namespace Tests
         }
 
         [Fact]
-        public void Job3_NotesAreKeptAndExternalActionsRunWhenTheSceneIsOpened()
+        public void NotesAreKeptAndExternalActionsRunWhenTheSceneIsOpened()
         {
-            string dir = Path.Combine(s_dir, "job3");
+            string dir = Path.Combine(s_dir, "notes");
             using (Form1 f = start(dir))
             {
                 click(f, "menuNewScene");

@@ -182,7 +182,7 @@ namespace Tests
             }
         }
 
-        // ---- the jobs of issue 5 from Squad Manager's start: the sheet as CharManager opens it, its dialogs answered
+        // ---- the jobs from Squad Manager's start: the sheet as CharManager opens it, its dialogs answered
         const BindingFlags Any = BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public;
         static readonly string s_dir = Path.Combine(Path.GetTempPath(), "sm-sheet-" + Guid.NewGuid().ToString("N"));
 
