@@ -30,15 +30,14 @@ namespace ImageViewer
             {
                 try
                 {
-                    int num2 = actualSize / 2;
+                    int hotspot = actualSize / 2;
                     Bitmap image = new Bitmap(actualSize, actualSize, PixelFormat.Format32bppArgb);
                     System.Drawing.Graphics graphics = System.Drawing.Graphics.FromImage(image);
                     graphics.SmoothingMode = SmoothingMode.AntiAlias;
                     graphics.DrawEllipse(new System.Drawing.Pen(Color.FromArgb(0x80, 0xff, 0xff, 0xff), 2f), 0, 0, actualSize - 1, actualSize - 1);
                     graphics.DrawEllipse(new System.Drawing.Pen(Color.FromArgb(0x80, 0, 0, 0), 1f), 0, 0, actualSize - 1, actualSize - 1);
                     graphics.Flush();
-                    graphics = null;
-                    return new Cursor(toCursorFile(image, num2));
+                    return new Cursor(toCursorFile(image, hotspot));
                 }
                 catch
                 {

@@ -31,23 +31,23 @@ namespace ImageViewer
                 width = 4f;
             }
             Pen pen = new Pen(base.Col, width);
-            int num2 = x - ((int) (this.Coord.X * scaling));
-            int num3 = y - ((int) (this.Coord.Y * scaling));
-            Point pt = new Point((int) ((this._a.X * scaling) + num2), (int) ((this._a.Y * scaling) + num3));
-            Point point2 = new Point((int) ((this._b.X * scaling) + num2), (int) ((this._b.Y * scaling) + num3));
-            g.DrawLine(pen, pt, point2);
-            double num4 = point2.X - pt.X;
-            double num5 = point2.Y - pt.Y;
-            double num6 = Math.Sqrt((num4 * num4) + (num5 * num5));
-            if (num6 == 0.0)
+            int offsetX = x - ((int) (this.Coord.X * scaling));
+            int offsetY = y - ((int) (this.Coord.Y * scaling));
+            Point start = new Point((int) ((this._a.X * scaling) + offsetX), (int) ((this._a.Y * scaling) + offsetY));
+            Point end = new Point((int) ((this._b.X * scaling) + offsetX), (int) ((this._b.Y * scaling) + offsetY));
+            g.DrawLine(pen, start, end);
+            double dx = end.X - start.X;
+            double dy = end.Y - start.Y;
+            double length = Math.Sqrt((dx * dx) + (dy * dy));
+            if (length == 0.0)
             {
                 return;
             }
-            num4 /= num6;
-            num5 /= num6;
-            Point point3 = new Point((int) ((((num5 * 2.0) * width) * scaling) + 0.5), (int) ((((-num4 * 2.0) * width) * scaling) + 0.5));
-            g.DrawLine(pen, pt.X + point3.X, pt.Y + point3.Y, pt.X - point3.X, pt.Y - point3.Y);
-            g.DrawLine(pen, point2.X + point3.X, point2.Y + point3.Y, point2.X - point3.X, point2.Y - point3.Y);
+            dx /= length;
+            dy /= length;
+            Point bar = new Point((int) ((((dy * 2.0) * width) * scaling) + 0.5), (int) ((((-dx * 2.0) * width) * scaling) + 0.5));
+            g.DrawLine(pen, start.X + bar.X, start.Y + bar.Y, start.X - bar.X, start.Y - bar.Y);
+            g.DrawLine(pen, end.X + bar.X, end.Y + bar.Y, end.X - bar.X, end.Y - bar.Y);
         }
 
         public Point A

@@ -22,12 +22,12 @@ namespace ImageViewer
             encoding.GetBytes(s, 0, s.Length, bytes, 0);
             SHA512Managed managed = new SHA512Managed();
             byte[] buffer = managed.ComputeHash(bytes);
-            string str2 = "";
-            foreach (byte num in buffer)
+            string hash = "";
+            foreach (byte b in buffer)
             {
-                str2 = str2 + num.ToString("X");
+                hash = hash + b.ToString("X");
             }
-            return str2;
+            return hash;
         }
 
         public static int extractExpectedBytes(Stream stream, int bytesAvailable)
