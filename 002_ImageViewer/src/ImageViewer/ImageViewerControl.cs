@@ -29,10 +29,10 @@ namespace ImageViewer
 				this.m_zoomChange = (ZoomChangedHandler)Delegate.Remove(this.m_zoomChange, value);
 			}
 		}
-		protected void raise_OnZoomChange(double value0)
+		protected void raise_OnZoomChange(double zoom)
 		{
 			ZoomChangedHandler handler = this.m_zoomChange;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(zoom); }
 		}
 		event PositionChangedHandler m_positionChange;
 		public event PositionChangedHandler OnPositionChange
@@ -48,10 +48,10 @@ namespace ImageViewer
 				this.m_positionChange = (PositionChangedHandler)Delegate.Remove(this.m_positionChange, value);
 			}
 		}
-		protected void raise_OnPositionChange(int value0, int value1)
+		protected void raise_OnPositionChange(int x, int y)
 		{
 			PositionChangedHandler handler = this.m_positionChange;
-			if (handler != null) { handler(value0, value1); }
+			if (handler != null) { handler(x, y); }
 		}
 		event ContentChangedHandler m_contentChange;
 		public event ContentChangedHandler OnContentChange
@@ -86,10 +86,10 @@ namespace ImageViewer
 				this.m_updateFrequencyChange = (UpdateFrequencyChangedHandler)Delegate.Remove(this.m_updateFrequencyChange, value);
 			}
 		}
-		protected void raise_OnUpdateFrequencyChange([MarshalAs(UnmanagedType.U1)] bool value0)
+		protected void raise_OnUpdateFrequencyChange([MarshalAs(UnmanagedType.U1)] bool displayingInRealtime)
 		{
 			UpdateFrequencyChangedHandler handler = this.m_updateFrequencyChange;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(displayingInRealtime); }
 		}
 		event SignalHandler m_fowPaintingEnded;
 		public event SignalHandler OnFowPaintingEnded
@@ -124,10 +124,10 @@ namespace ImageViewer
 				this.m_mouseStateChange = (MouseStateChangedHandler)Delegate.Remove(this.m_mouseStateChange, value);
 			}
 		}
-		protected void raise_OnMouseStateChange(MouseState value0)
+		protected void raise_OnMouseStateChange(MouseState newState)
 		{
 			MouseStateChangedHandler handler = this.m_mouseStateChange;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(newState); }
 		}
 		event MarkerChangedHandler m_markerStartChange;
 		public event MarkerChangedHandler OnMarkerStartChange
@@ -143,10 +143,10 @@ namespace ImageViewer
 				this.m_markerStartChange = (MarkerChangedHandler)Delegate.Remove(this.m_markerStartChange, value);
 			}
 		}
-		protected void raise_OnMarkerStartChange(ValueType value0)
+		protected void raise_OnMarkerStartChange(ValueType marker)
 		{
 			MarkerChangedHandler handler = this.m_markerStartChange;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(marker); }
 		}
 		event MarkerChangedHandler m_markerEndChange;
 		public event MarkerChangedHandler OnMarkerEndChange
@@ -162,10 +162,10 @@ namespace ImageViewer
 				this.m_markerEndChange = (MarkerChangedHandler)Delegate.Remove(this.m_markerEndChange, value);
 			}
 		}
-		protected void raise_OnMarkerEndChange(ValueType value0)
+		protected void raise_OnMarkerEndChange(ValueType marker)
 		{
 			MarkerChangedHandler handler = this.m_markerEndChange;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(marker); }
 		}
 		event MarkerChangedHandler m_newBeacon;
 
@@ -182,10 +182,10 @@ namespace ImageViewer
                 this.m_newBeacon = (MarkerChangedHandler)Delegate.Remove(this.m_newBeacon, value);
             }
         }
-        protected void raise_OnNewBeacon(ValueType value0)
+        protected void raise_OnNewBeacon(ValueType beacon)
         {
             MarkerChangedHandler handler = this.m_newBeacon;
-            if (handler != null) { handler(value0); }
+            if (handler != null) { handler(beacon); }
         }
 		event PositionMarkerChangedHandler m_markerAdded;
         public event PositionMarkerChangedHandler OnMarkerAdded
@@ -201,10 +201,10 @@ namespace ImageViewer
 				this.m_markerAdded = (PositionMarkerChangedHandler)Delegate.Remove(this.m_markerAdded, value);
 			}
 		}
-		protected void raise_OnMarkerAdded(Marker value0)
+		protected void raise_OnMarkerAdded(Marker marker)
 		{
 			PositionMarkerChangedHandler handler = this.m_markerAdded;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(marker); }
 		}
 		event PositionMarkerChangedHandler m_markerMoved;
         public event PositionMarkerChangedHandler OnMarkerMoved
@@ -220,10 +220,10 @@ namespace ImageViewer
 				this.m_markerMoved = (PositionMarkerChangedHandler)Delegate.Remove(this.m_markerMoved, value);
 			}
 		}
-		protected void raise_OnMarkerMoved(Marker value0)
+		protected void raise_OnMarkerMoved(Marker marker)
 		{
 			PositionMarkerChangedHandler handler = this.m_markerMoved;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(marker); }
 		}
 		event PositionMarkerChangedHandler m_markerDeleted;
         public event PositionMarkerChangedHandler OnMarkerDeleted
@@ -239,10 +239,10 @@ namespace ImageViewer
 				this.m_markerDeleted = (PositionMarkerChangedHandler)Delegate.Remove(this.m_markerDeleted, value);
 			}
 		}
-		protected void raise_OnMarkerDeleted(Marker value0)
+		protected void raise_OnMarkerDeleted(Marker marker)
 		{
 			PositionMarkerChangedHandler handler = this.m_markerDeleted;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(marker); }
 		}
 		event PositionMarkerChangedHandler m_markerSelected;
 
@@ -259,10 +259,10 @@ namespace ImageViewer
 				this.m_markerSelected = (PositionMarkerChangedHandler)Delegate.Remove(this.m_markerSelected, value);
 			}
 		}
-		protected void raise_OnMarkerSelected(Marker value0)
+		protected void raise_OnMarkerSelected(Marker marker)
 		{
 			PositionMarkerChangedHandler handler = this.m_markerSelected;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(marker); }
 		}
 		event PositionMarkerChangedHandler m_allMarkersCleared;
         public event PositionMarkerChangedHandler OnAllMarkersCleared
@@ -278,10 +278,10 @@ namespace ImageViewer
 				this.m_allMarkersCleared = (PositionMarkerChangedHandler)Delegate.Remove(this.m_allMarkersCleared, value);
 			}
 		}
-		protected void raise_OnAllMarkersCleared(Marker value0)
+		protected void raise_OnAllMarkersCleared(Marker marker)
 		{
 			PositionMarkerChangedHandler handler = this.m_allMarkersCleared;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(marker); }
 		}
 		event SignalHandler m_calibrated;
         public event SignalHandler OnCalibrated
@@ -317,10 +317,10 @@ namespace ImageViewer
 			}
 		}
 		[return: MarshalAs(UnmanagedType.U1)]
-		protected unsafe bool raise_OnPointToBeAddedToPoly(Point* value0)
+		protected unsafe bool raise_OnPointToBeAddedToPoly(Point* point)
 		{
 			PointToBeAddedToPoly handler = this.m_pointToBeAddedToPoly;
-			if (handler != null) { return handler(value0); } return default(bool);
+			if (handler != null) { return handler(point); } return default(bool);
 		}
 		event PolygonPainted m_polygonReady;
         public event PolygonPainted OnPolygonReady
@@ -336,10 +336,10 @@ namespace ImageViewer
 				this.m_polygonReady = (PolygonPainted)Delegate.Remove(this.m_polygonReady, value);
 			}
 		}
-		protected void raise_OnPolygonReady(Point[] value0)
+		protected void raise_OnPolygonReady(Point[] poly)
 		{
 			PolygonPainted handler = this.m_polygonReady;
-			if (handler != null) { handler(value0); }
+			if (handler != null) { handler(poly); }
 		}
 		event VisibilityRequestHandler m_visibilityRequest;
         public event VisibilityRequestHandler OnVisibilityRequest
@@ -355,10 +355,10 @@ namespace ImageViewer
 				this.m_visibilityRequest = (VisibilityRequestHandler)Delegate.Remove(this.m_visibilityRequest, value);
 			}
 		}
-		protected Point[] raise_OnVisibilityRequest(Point value0)
+		protected Point[] raise_OnVisibilityRequest(Point pt)
 		{
 			VisibilityRequestHandler handler = this.m_visibilityRequest;
-			if (handler != null) { return handler(value0); } return default(Point[]);
+			if (handler != null) { return handler(pt); } return default(Point[]);
 		}
 		event ClickHandler m_unhandledClick;
 
@@ -375,10 +375,10 @@ namespace ImageViewer
 				this.m_unhandledClick = (ClickHandler)Delegate.Remove(this.m_unhandledClick, value);
 			}
 		}
-		protected void raise_OnUnhandledClick(Object value0, MouseEventArgs value1, Point value2)
+		protected void raise_OnUnhandledClick(Object sender, MouseEventArgs click, Point imageCoords)
 		{
 			ClickHandler handler = this.m_unhandledClick;
-			if (handler != null) { handler(value0, value1, value2); }
+			if (handler != null) { handler(sender, click, imageCoords); }
 		}
 		IContainer components;
 

@@ -155,13 +155,12 @@ namespace Squad_Manager
         }
 
         [System.Runtime.CompilerServices.SpecialName]
-        protected void raise_OnMeshManagerReady(System.Object value0, System.EventArgs value1)
+        protected void raise_OnMeshManagerReady(System.Object sender, System.EventArgs e)
         {
-            System.EventHandler action = null;
-            action = this.m_onMeshManagerReady;
+            System.EventHandler action = this.m_onMeshManagerReady;
             if (action != null)
             {
-                action(value0, value1);
+                action(sender, e);
             }
         }
 
