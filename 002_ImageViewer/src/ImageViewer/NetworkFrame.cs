@@ -9,7 +9,7 @@ namespace ImageViewer
 	/// <summary>
 	/// The layout of a message as <see cref="NetworkingServer"/> and <see cref="NetworkingClient"/> exchange it:
 	/// [uint length of the rest][byte <see cref="NetworkIDs"/>][payload]. A payload is a UTF-8 string, a binary block, or both:
-	/// POINT carries 8 bytes in front of the string, every other message [int length][binary][string].
+	/// POINT carries 8 bytes in front of the string; IMAGE, REPAINT, SELECTION, SELECTION_POLY and GENERIC_BINARY carry [int length][binary][string].
 	/// </summary>
 	internal static class NetworkFrame
 	{
@@ -19,8 +19,8 @@ namespace ImageViewer
 		internal static byte[] build (NetworkIDs id, string message, byte[] binary)
 		{
 			byte[] str = message == null ? new byte[0] : Encoding.UTF8.GetBytes (message);
-			int prefix = ((message != null && binary != null && id != NetworkIDs.POINT)
-				|| id == NetworkIDs.IMAGE || id == NetworkIDs.REPAINT || id == NetworkIDs.SELECTION
+			// the messages that parse reads with a length in front of their binary part
+			int prefix = (id == NetworkIDs.IMAGE || id == NetworkIDs.REPAINT || id == NetworkIDs.SELECTION
 				|| id == NetworkIDs.SELECTION_POLY || id == NetworkIDs.GENERIC_BINARY) ? 4 : 0;
 			int binLength = binary == null ? 0 : binary.Length;
 
