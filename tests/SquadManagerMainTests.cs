@@ -109,6 +109,10 @@ namespace Tests
                 string damaged = Path.Combine(s_dir, "damaged.xml");           // fails the schema, the parser still finds the name
                 File.WriteAllText(damaged, "<Shadowrun xmlns=\"http://www.squadmanager.example/sr/characters.xsd\"><Character><Name>Bruno</Name><Wrong/></Character></Shadowrun>");
                 Assert.Equal("Bruno", new CharManager(damaged, false, true).C.Name);
+                File.WriteAllText(damaged, "<Shadowrun xmlns=\"http://www.squadmanager.example/sr/characters.xsd\"><Character><Name>Tessa</Name><Awakened>Technomancer</Awakened><Magic>0</Magic><Resonance>4</Resonance><Wrong/></Character></Shadowrun>");
+                Character tessa = new CharManager(damaged, false, true).C;
+                Assert.Equal(Character.Awakened.TECHONMANCER, tessa.getMagicalStatus());
+                Assert.Equal(4, tessa.getAttributeValue(Attribute.Type.RES, true));
             }
         }
 

@@ -332,7 +332,7 @@ namespace Squad_Manager
             setRangeBounds(WeaponType.MediumMachineGun, 0, 80, 250, 750, 1200);
             setRangeBounds(WeaponType.HeavyMachineGun, 0, 80, 250, 750, 1200);
             setRangeBounds(WeaponType.AssaultCannon, 0, 100, 300, 750, 1500);
-            setRangeBounds(WeaponType.GrenadeLauncher, 5, 50, 100, 150, 50);
+            setRangeBounds(WeaponType.GrenadeLauncher, 5, 50, 100, 150, 500);
             setRangeBounds(WeaponType.MissileLauncher, 20, 70, 150, 450, 1500);
             setRangeBounds(WeaponType.Bow, 0, rangeSTRx1, rangeSTRx10, rangeSTRx30, rangeSTRx60);
             setRangeBounds(WeaponType.LightCrossbow, 0, 6, 24, 60, 120);

@@ -304,15 +304,15 @@ namespace Squad_Manager.Actors
         {
             m_story = "";
             m_race = race;
-            Kon = new Attribute(6, 1, 1, Attribute.Type.BOD);
-            Ges = new Attribute(6, 1, 1, Attribute.Type.AGI);
-            Rea = new Attribute(6, 1, 1, Attribute.Type.REA);
-            Str = new Attribute(6, 1, 1, Attribute.Type.STR);
-            Cha = new Attribute(6, 1, 1, Attribute.Type.CHA);
-            Int = new Attribute(6, 1, 1, Attribute.Type.INT);
-            Log = new Attribute(6, 1, 1, Attribute.Type.LOG);
-            Wil = new Attribute(6, 1, 1, Attribute.Type.WIL);
-            Ini = new Attribute(12, 2, 2, Attribute.Type.INI);
+            Kon = new Attribute(getRaceMaximum(race, Attribute.Type.BOD), 1, 1, Attribute.Type.BOD);
+            Ges = new Attribute(getRaceMaximum(race, Attribute.Type.AGI), 1, 1, Attribute.Type.AGI);
+            Rea = new Attribute(getRaceMaximum(race, Attribute.Type.REA), 1, 1, Attribute.Type.REA);
+            Str = new Attribute(getRaceMaximum(race, Attribute.Type.STR), 1, 1, Attribute.Type.STR);
+            Cha = new Attribute(getRaceMaximum(race, Attribute.Type.CHA), 1, 1, Attribute.Type.CHA);
+            Int = new Attribute(getRaceMaximum(race, Attribute.Type.INT), 1, 1, Attribute.Type.INT);
+            Log = new Attribute(getRaceMaximum(race, Attribute.Type.LOG), 1, 1, Attribute.Type.LOG);
+            Wil = new Attribute(getRaceMaximum(race, Attribute.Type.WIL), 1, 1, Attribute.Type.WIL);
+            Ini = new Attribute(getRaceMaximum(race, Attribute.Type.INI), 2, 2, Attribute.Type.INI);
             Magic = new Attribute(12, 0, 0, Attribute.Type.MAG);
             Resonance = new Attribute(12, 0, 0, Attribute.Type.RES);
             m_edge = 1;

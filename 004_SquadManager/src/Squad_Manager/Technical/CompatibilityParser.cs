@@ -158,7 +158,7 @@ namespace Squad_Manager.Technical
                     nodeList = _dom.GetElementsByTagName("Resonance");
                     if (nodeList.Count > 0)
                     {
-                        c.setMagic(Convert.ToInt32(nodeList[0].InnerText));
+                        c.setResonance(Convert.ToInt32(nodeList[0].InnerText));
                     }
                 }
 
